@@ -24,6 +24,65 @@ namespace LessonPlanGtk
 		internal TextViewEditor		TextEditToolbar;
 
 		private Gdk.Color				NonEditableColor = new Gdk.Color(220, 220, 220);
+
+		/// <summary>
+		/// Builds the form DialogType names. A type that begins with "Delete" shows that form
+		/// read-only under a question.
+		/// </summary>
+		public DialogEx(string DialogType)
+		{
+			// Callers loop over every control array, so each starts empty.
+			Labels = new Label[0];
+			Entries = new Entry[0];
+			TextViews = new TextView[0];
+			TextViewExs = new TextViewPlus[0];
+			ComboBoxEntryExs = new ComboBoxEntryEx[0];
+			AutofillEntries = new Entry[0];
+			AutofillTextViews = new TextView[0];
+			AutofillTextViewEx = new TextViewPlus[0];
+			AutofillComboBoxEntryExs = new ComboBoxEntryEx[0];
+			TextEditToolbar = new TextViewEditor();
+
+			string FormType = DialogType;
+			if (DialogType.StartsWith("Delete"))
+			{
+				DeleteFormPrep1(DialogType);
+				FormType = DialogType.Substring(6);
+			}
+
+			switch (FormType)
+			{
+				case "Goals":
+					Goals();
+					break;
+				case "Key Questions":
+					Questions();
+					break;
+				case "Materials and Assessments":
+					Materials();
+					break;
+				case "Standards":
+				case "StandardsList":
+					StandardsList();
+					break;
+				case "Days":
+					Days();
+					break;
+				case "ClassNames":
+					ClassNames();
+					break;
+				case "AddField":
+					AddField();
+					break;
+			}
+
+			if (FormType != DialogType)
+			{
+				DeleteFormPrep2();
+			}
+			AddButton("Cancel", ResponseType.Cancel);
+			AddButton("OK", ResponseType.Ok);
+		}
 		
 		public void DeleteFormPrep1(string DialogType)
 		{

@@ -35,7 +35,7 @@ namespace LessonPlanGtk
 			SetChildPacking(button, false, false, 3, PackType.Start);
 		}
 
-		private void FileChoose_Clicked(Object sender, EventArgs e)
+		private void FileChoose_Clicked(object sender, EventArgs e)
 		{
 			FileChooserDialog fc = new FileChooserDialog("Choose File", null, FileChooserAction.Open,
 				ButtonsType.Ok);

@@ -1134,7 +1134,7 @@ namespace LessonPlanGtk
 
 		private void ExportFile(string FileName, FileFilter Filter)
 		{
-			string Extension = Path.GetExtension(FileName);
+			string Extension = System.IO.Path.GetExtension(FileName);
 			
 			// The Text filter writes nothing. Any other filter forces the .lps extension and
 			// writes the whole dataset, so "list.txt" saved under the standards filter becomes
@@ -1144,7 +1144,7 @@ namespace LessonPlanGtk
 				case "Text":
 					break;
 				default:
-					FileName = Path.ChangeExtension(FileName, ".lps");
+					FileName = System.IO.Path.ChangeExtension(FileName, ".lps");
 					// write xml file
 					StandardsData.WriteXml(FileName);
 					break;
@@ -1202,7 +1202,7 @@ namespace LessonPlanGtk
 			
 			try
 			{
-				string Extension = Path.GetExtension(FileName);
+				string Extension = System.IO.Path.GetExtension(FileName);
 
 				switch (Extension)
 				{

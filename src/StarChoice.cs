@@ -2,7 +2,7 @@ using System;
 using Gdk;
 using Gtk;
 using System.Data;
-using LessonData;
+using static LessonPlanGtk.LessonData;
 
 namespace LessonPlanGtk
 {
