@@ -388,7 +388,7 @@ namespace LessonPlanGtk
 			if (!FoundParent)
 			{
 				ParentItemIter = Store.AppendNode();
-				Store.SetValue(ParentItemIter,1,Row[ParentColumn]);
+				Store.SetValue(ParentItemIter,1,Row[ParentColumn].ToString());
 			}
 			
 			TreeIter SubIter = Store.AppendNode(ParentItemIter);

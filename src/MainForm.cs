@@ -347,16 +347,18 @@ namespace LessonPlanGtk
 			
 			vb1.Add (MainMenu);
 			vb1.Add (Toolbar1);
+			vb1.Add (TextEditToolbar.MainMenu);
 			vb1.Add (TextEditToolbar);
 			vb1.Add (hb1);
 			vb1.Add (FindBar);
 			vb1.Add (Statusbar1);
-			// Only the centre box hb1 expands. The menu, the toolbars, the find bar and the status
+			// Only the centre box hb1 expands. The menus, the toolbars, the find bar and the status
 			// bar keep their natural height.
 			vb1.SetChildPacking (Statusbar1, false, false, 0, Gtk.PackType.Start);
 			vb1.SetChildPacking (MainMenu, false, false, 0, Gtk.PackType.Start);
 			vb1.SetChildPacking (FindBar, false, false, 0, Gtk.PackType.Start);
 			vb1.SetChildPacking (Toolbar1, false, false, 0, Gtk.PackType.Start);
+			vb1.SetChildPacking (TextEditToolbar.MainMenu, false, false, 0, Gtk.PackType.Start);
 			vb1.SetChildPacking (TextEditToolbar, false, false, 0, Gtk.PackType.Start);
 			
 			//
@@ -1060,7 +1062,7 @@ namespace LessonPlanGtk
 							//Add Custom Rows From other files
 							
 							string DocType = "";
-							TextTagTable EditTags = new TextTagTable();
+							TVTagTable EditTags = new TVTagTable();
 							TextBuffer hold = new TVBuffer(EditTags);
 							for (int i = 0; i < Lessons1.Lessons.Rows.Count; i++)
 							{

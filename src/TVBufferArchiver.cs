@@ -103,7 +103,7 @@ namespace LessonPlanGtk
 				foreach (string myFont in Split (myRun.GetAttribute ("Fonts")))
 				{
 					TextTag myTag = new TextTag (null);
-					myTag.FontDesc = Pango.FontDescription.FromString (myFont);
+					myTag.Font = myFont;
 					Buffer.TagTable.Add (myTag);
 					Buffer.ApplyTag (myTag, myFrom, Buffer.EndIter);
 				}
@@ -136,7 +136,7 @@ namespace LessonPlanGtk
 			{
 				if ((myTag.Name == null) == Fonts)
 				{
-					myNames += (myNames == "" ? "" : "|") + (Fonts ? myTag.FontDesc.ToString () : myTag.Name);
+					myNames += (myNames == "" ? "" : "|") + (Fonts ? myTag.Font : myTag.Name);
 				}
 			}
 			return myNames;

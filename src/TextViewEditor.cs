@@ -124,11 +124,15 @@ namespace LessonPlanGtk
 				try {
 					Gtk.TextIter start, end;
 					TextView.Buffer.GetSelectionBounds (out start, out end);
-					// Each choice creates a new tag, and only OK applies it.
-					Gtk.TextTag tagFont = new Gtk.TextTag ("");
+					// Each choice creates a new tag without a name, so fonts do not collide in the
+					// buffer's table, and only OK applies it.
+					Gtk.TextTag tagFont = new Gtk.TextTag (null);
+					TextView.Buffer.TagTable.Add (tagFont);
 					Pango.FontDescription FontDesc = Pango.FontDescription.FromString (FontDialog.FontName);
 					tagFont.FontDesc = FontDesc;
 					TextView.Buffer.ApplyTag (tagFont, start, end);
+					// A tag raises no Changed of its own, so the view is told to store the font.
+					GLib.Signal.Emit (TextView.Buffer, "changed");
 					// Besides tagging the selection, this sets the font of the whole view.
 					TextView.ModifyFont (FontDesc);
 					FontDesc.Free ();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Gtk;
 
 namespace LessonPlanGtk.Tests
@@ -25,27 +26,38 @@ namespace LessonPlanGtk.Tests
 		}
 
 		/// <summary>
-		/// When the next visible dialog of type T shows, Fill sets it up and it answers Response.
+		/// When the next visible dialog of type T shows, Fill sets it up, and it answers Response
+		/// until it closes (a file chooser takes a file only once it has selected it).
 		/// </summary>
 		public static void Answer<T> (ResponseType Response, Action<T> Fill = null) where T : Dialog
 		{
+			bool myFilled = false;
 			GLib.Timeout.Add (50, delegate
 			{
-				foreach (Window myWindow in Window.ListToplevels ())
+				T myDialog = Window.ListToplevels ().OfType<T> ().FirstOrDefault (myWindow => myWindow.Visible);
+				if (myDialog == null)
 				{
-					T myDialog = myWindow as T;
-					if (myDialog != null && myDialog.Visible)
-					{
-						if (Fill != null)
-						{
-							Fill (myDialog);
-						}
-						myDialog.Respond (Response);
-						return false;
-					}
+					return ! myFilled;
 				}
+				if (myFilled)
+				{
+					myDialog.Respond (Response);
+				}
+				else if (Fill != null)
+				{
+					Fill (myDialog);
+				}
+				myFilled = true;
 				return true;
 			});
+		}
+
+		/// <summary>
+		/// Clicks a toolbar button.
+		/// </summary>
+		public static void Click (ToolButton Button)
+		{
+			GLib.Signal.Emit (Button, "clicked");
 		}
 
 		/// <summary>
