@@ -41,6 +41,8 @@ namespace LessonPlanGtk
 		
 		public MainForm() : base ("Lesson Plan")
 		{ 
+			// Undos, EntryEx and TextViewEx find the main form by this name.
+			Name = "LessonPlanGtk_MainForm";
 			//
 			//Set Window Size
 			//

@@ -20,8 +20,9 @@ namespace LessonPlanGtk
 		
 		public UndoEntry(Entry sender) : base(sender){
 			mTextEntry = new objEntry();
-			mTextEntry.Text = "";
-			mTextEntry.CursorPosition = 0;
+			// The history starts from what the entry holds when its helper is made.
+			mTextEntry.Text = sender.Text;
+			mTextEntry.CursorPosition = sender.CursorPosition;
 			
 			myEntry = sender; 
 			myEntry.Changed += new EventHandler(Text_Different);

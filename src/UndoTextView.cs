@@ -17,7 +17,8 @@ namespace LessonPlanGtk
 
 		public UndoTextView(Gtk.TextView sender) : base(sender)
 		{
-			this.mTextEntry.Text = "";
+			// The history starts from what the view holds when its helper is made.
+			this.mTextEntry.Text = TVBufferArchiver.CodeXML(sender.Buffer);
 			this.mTextEntry.CursorPosition = 0;
             myEntry = sender;
             myEntry.Buffer.Changed += new EventHandler(Text_Different);

@@ -61,6 +61,15 @@ namespace LessonPlanGtk.Tests
 		}
 
 		/// <summary>
+		/// Every widget of type T inside Parent, in order.
+		/// </summary>
+		public static T[] Find<T> (Container Parent) where T : Widget
+		{
+			return Parent.Children.SelectMany (myChild => (myChild is T ? new[] { (T) myChild } : new T[0])
+				.Concat (myChild is Container ? Find<T> ((Container) myChild) : new T[0])).ToArray ();
+		}
+
+		/// <summary>
 		/// Runs pending GTK events.
 		/// </summary>
 		public static void Flush ()
