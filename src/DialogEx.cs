@@ -356,7 +356,7 @@ namespace LessonPlanGtk
 			notebook.InsertPage(otherPage, otherLabel, 2);
 
 			// Set Dialog objects with controls
-			Entries = new Entry[3];
+			Entries = new Entry[4];
 			TextViewExs = new TextViewPlus[2];
 			ComboBoxEntryExs = new ComboBoxEntryEx[1];
 			AutofillComboBoxEntryExs = new ComboBoxEntryEx[1];
@@ -366,6 +366,7 @@ namespace LessonPlanGtk
 			// like any plain text field.
 			Entries[1] = DocumentEntry.FileName;
 			Entries[2] = SourceEntry;
+			Entries[3] = LocationEntry;
 			TextViewExs[0] = DescriptionEntry;
 			TextViewExs[1] = OtherEntry;
 			ComboBoxEntryExs[0] = TypeEntry;

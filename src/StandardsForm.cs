@@ -739,9 +739,8 @@ namespace LessonPlanGtk
 			}
 
 			// The proposed ID is one more than the ID of the last row in table order. For example,
-			// a last ID of 41 gives 42. This indexes the last row, so the table must not be empty
-			// here.
-			myDialog.Labels[0].Text = Convert.ToString(StandardsData.Standards[StandardsData.Standards.Count - 1].StandardID + 1);
+			// a last ID of 41 gives 42; the first standard of an empty list gets 1.
+			myDialog.Labels[0].Text = Convert.ToString(StandardsData.Standards.Count == 0 ? 1 : StandardsData.Standards[StandardsData.Standards.Count - 1].StandardID + 1);
 		}
 
 		/// <summary>
@@ -1276,9 +1275,9 @@ namespace LessonPlanGtk
 			
 			LessonStandards.StandardsRow myRow = this.StandardsData.Standards.NewStandardsRow();
 
-			// Imported rows get a new ID of last ID + 1, and their own IDs are ignored. Like
-			// AutoFillItem, this indexes the last row.
-			myRow.StandardID = this.StandardsData.Standards[(this.StandardsData.Standards.Count-1)].StandardID + 1;
+			// Imported rows get a new ID of last ID + 1 (1 in an empty list), and their own IDs are
+			// ignored, as in AutoFillItem.
+			myRow.StandardID = this.StandardsData.Standards.Count == 0 ? 1 : this.StandardsData.Standards[(this.StandardsData.Standards.Count-1)].StandardID + 1;
 			for(int i = 1; i < this.StandardsData.Standards.Columns.Count; i++)
 			{
 				myRow[i] = NewRow[i];

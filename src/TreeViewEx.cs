@@ -244,6 +244,10 @@ namespace LessonPlanGtk
 				for (int i=0; i<myDialog.AutofillTextViews.Length; i++){
 					myDialog.AutofillTextViews[i].Buffer.Text = myRow[myDialog.AutofillTextViews[i].Name].ToString();
 				}
+				
+				for (int i=0; i<myDialog.AutofillComboBoxEntryExs.Length; i++){
+					myDialog.AutofillComboBoxEntryExs[i].myEntry.Text = myRow[myDialog.AutofillComboBoxEntryExs[i].Name].ToString();
+				}
 			}
 		}
 		
@@ -276,6 +280,10 @@ namespace LessonPlanGtk
 				
 				for (int i=0; i<myDialog.TextViews.Length; i++){
 					myDialog.TextViews[i].Buffer.Text = myRow[myDialog.TextViews[i].Name].ToString();
+				}
+				
+				for (int i=0; i<myDialog.TextViewExs.Length; i++){
+					myDialog.TextViewExs[i].TextView.Buffer.Text = myRow[myDialog.TextViewExs[i].Name].ToString();
 				}
 				
 				for (int i=0; i< myDialog.ComboBoxEntryExs.Length; i++){
@@ -338,6 +346,10 @@ namespace LessonPlanGtk
 					
 				for (int i=0; i<myDialog.TextViews.Length; i++){
 						myRow[myDialog.TextViews[i].Name] = myDialog.TextViews[i].Buffer.Text;
+				}
+				
+				for (int i=0; i<myDialog.TextViewExs.Length; i++){
+						myRow[myDialog.TextViewExs[i].Name] = myDialog.TextViewExs[i].TextView.Buffer.Text;
 				}
 				
 				for (int i=0; i<myDialog.ComboBoxEntryExs.Length; i++){
@@ -714,9 +726,11 @@ namespace LessonPlanGtk
 				if (myRow == null){
 					BtnEdit.State  = StateType.Insensitive;
 					BtnDelete.State  = StateType.Insensitive;
+					BtnOpen.State  = StateType.Insensitive;
 				}else{
 					BtnEdit.Sensitive = true;
 					BtnDelete.Sensitive = true;
+					BtnOpen.Sensitive = true;
 				}
 			}
 		}
@@ -826,8 +840,10 @@ namespace LessonPlanGtk
 				try{
 					Process myProc = new Process();
 					// The FileName value is started through the shell, so its associated program
-					// opens it, and failures are only written to the console.
-					ProcessStartInfo myStartInfo = new ProcessStartInfo(myString);
+					// opens it, and failures are only written to the console. Mono's shell start
+					// does not reach the desktop's opener, so on Unix the file is handed to
+					// xdg-open.
+					ProcessStartInfo myStartInfo = Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + myString + "\"") : new ProcessStartInfo(myString);
 					myProc.StartInfo = myStartInfo;
 					myProc.Start();
 				}catch(Exception e1){

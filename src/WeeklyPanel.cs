@@ -208,6 +208,8 @@ namespace LessonPlanGtk
                 // children in lbDayBox.
                 MakeWeekly();
                 MakeDays();
+                // The new boxes are bound to their plans for the week shown.
+                ChangeDateTime(this, EventArgs.Empty);
             }
             else
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Gtk;
 
 namespace LessonPlanGtk.Tests
@@ -26,37 +27,41 @@ namespace LessonPlanGtk.Tests
 		}
 
 		/// <summary>
-		/// When the next visible dialog of type T shows, Fill sets it up, and it answers Response
-		/// until it closes (a file chooser takes a file only once it has selected it).
+		/// When the next visible dialog of exactly type T shows, Fill sets it up, and it answers
+		/// Response until it closes (a file chooser takes a file only once it has selected it).
 		/// </summary>
 		public static void Answer<T> (ResponseType Response, Action<T> Fill = null) where T : Dialog
 		{
-			bool myFilled = false;
+			T myDialog = null;
 			GLib.Timeout.Add (50, delegate
 			{
-				T myDialog = Window.ListToplevels ().OfType<T> ().FirstOrDefault (myWindow => myWindow.Visible);
 				if (myDialog == null)
 				{
-					return ! myFilled;
+					myDialog = (T) Window.ListToplevels ().FirstOrDefault (myWindow => myWindow.GetType () == typeof (T) && myWindow.Visible);
+					if (myDialog != null && Fill != null)
+					{
+						Fill (myDialog);
+					}
+					return true;
 				}
-				if (myFilled)
+				if (! myDialog.Visible)
 				{
-					myDialog.Respond (Response);
+					return false;
 				}
-				else if (Fill != null)
-				{
-					Fill (myDialog);
-				}
-				myFilled = true;
+				myDialog.Respond (Response);
 				return true;
 			});
 		}
 
 		/// <summary>
-		/// Clicks a toolbar button.
+		/// Clicks a toolbar button, which must be sensitive.
 		/// </summary>
 		public static void Click (ToolButton Button)
 		{
+			if (! Button.Sensitive)
+			{
+				throw new InvalidOperationException (Button.Label + " is not sensitive");
+			}
 			GLib.Signal.Emit (Button, "clicked");
 		}
 
@@ -67,6 +72,31 @@ namespace LessonPlanGtk.Tests
 		{
 			return Parent.Children.SelectMany (myChild => (myChild is T ? new[] { (T) myChild } : new T[0])
 				.Concat (myChild is Container ? Find<T> ((Container) myChild) : new T[0])).ToArray ();
+		}
+
+		[DllImport ("libgdk-x11-2.0.so.0")]
+		static extern IntPtr gdk_event_new (int Type);
+
+		/// <summary>
+		/// Sends a widget the release of a mouse button over it.
+		/// </summary>
+		public static void Release (Widget Target, uint Button)
+		{
+			IntPtr myEvent = gdk_event_new ((int) Gdk.EventType.ButtonRelease);
+			Marshal.WriteIntPtr (myEvent, 8, Target.GdkWindow.Handle);
+			Marshal.WriteInt32 (myEvent, 52, (int) Button);
+			Target.ProcessEvent (new Gdk.EventButton (myEvent));
+		}
+
+		/// <summary>
+		/// Chooses the item with this label in a menu that is popped up.
+		/// </summary>
+		public static void ChoosePopped (string Label)
+		{
+			MenuItem myItem = Window.ListToplevels ().Where (myWindow => myWindow.Visible).SelectMany (myWindow => Find<MenuItem> (myWindow))
+				.First (myChoice => myChoice.Child is Label && ((Label) myChoice.Child).Text == Label);
+			((Menu) myItem.Parent).Popdown ();
+			myItem.Activate ();
 		}
 
 		/// <summary>
