@@ -2023,9 +2023,19 @@ namespace LessonPlanGtk
 			myWeekly.CreateWeeklyPage ();
 		}
 		
+		/// <summary>
+		/// Prints the page that is showing: the week's grid on the weekly page, else the lesson.
+		/// </summary>
 		private void Print_Click (object sender, EventArgs e)
 		{
-			new PrintLesson (this);
+			if (TabControl1.CurrentPage == 1)
+			{
+				new PrintWeekly (Lessons1.ClassPlans, Lessons1.Days, myWeekly.myDateChoice.WeeklyCalendar.Date, "Weekly Plans");
+			}
+			else
+			{
+				new PrintLesson (this);
+			}
 		}
 		
 		/// <summary>

@@ -20,6 +20,10 @@ namespace LessonPlanGtk
 		internal string myTitle;
 		internal int StartClassRow = 0;
 		internal int PageNumber = 1;
+		/// <summary>
+		/// The Lesson tab as captured when printing begins.
+		/// </summary>
+		internal Bitmap LessonBitmap;
 
 
 		/// <summary>
@@ -88,7 +92,7 @@ namespace LessonPlanGtk
 		#region Bitmap Test Code
 		/// <summary>
 		/// Steps through every lesson tab in turn, making each one current so its window can be
-		/// read.
+		/// read, and returns the capture of the scrolled Lesson tab.
 		/// </summary>
 		Bitmap GetAllBitmaps()
 		{
@@ -112,7 +116,7 @@ namespace LessonPlanGtk
 					Vadjustment = mySW.Vadjustment;
 					Hadjustment = mySW.Hadjustment;
 
-					BitmapofWidget(myWidget, mySW.Children[0].GdkWindow, Vadjustment, Hadjustment);
+					myBitmap = BitmapofWidget(myWidget, mySW.Children[0].GdkWindow, Vadjustment, Hadjustment);
 				}
 
 				else if (myWidget.GetType().FullName.IndexOf("TextViewEx") != -1)
@@ -136,23 +140,35 @@ namespace LessonPlanGtk
 
 
 		/// <summary>
-		/// Captures the drawn window area from 0,0 with a size taken from the adjustments' Upper
-		/// values. The scroll positions are saved before the capture and put back after it.
+		/// Captures the window area from 0,0 as it shows on screen: as wide as the horizontal
+		/// adjustment's page and as high as the vertical one's. The scroll positions are saved
+		/// before the capture and put back after it.
 		/// </summary>
 		Bitmap BitmapofWidget(Widget Widgy, Gdk.Window Window, Adjustment Vadjustment, Adjustment Hadjustment)
 		{
-			int VUpper = Convert.ToInt32(Vadjustment.Upper);
-			int HUpper = Convert.ToInt32(Hadjustment.Upper);
+			// Lets the closed print dialog leave the screen, then pumps pending GTK events and
+			// repaints the widget so the page switch, and what the dialog uncovered, is painted
+			// before pixels are read from the window.
+			System.Windows.Forms.Application.DoEvents();
+			Gdk.Display.Default.Sync();
+			DoEvents();
+			Widgy.QueueDraw();
+			Widgy.GdkWindow.ProcessUpdates(true);
+			Gdk.Display.Default.Sync();
+
+			int VUpper = Convert.ToInt32(Vadjustment.PageSize);
+			int HUpper = Convert.ToInt32(Hadjustment.PageSize);
 
 			double VValue = Vadjustment.Value;
 			double HValue = Hadjustment.Value;
 
-			// Pumps pending GTK events so the page switch is painted before pixels are read from
-			// the window.
-			DoEvents();
-
-			Gdk.Image TempImage = new Gdk.Image(Gdk.ImageType.Normal, Gdk.Visual.Best, VUpper, HUpper);
-			TempImage = Window.GetImage(0, 0, VUpper, HUpper);
+			// The pixels are read from the top-level window at the place where Window shows on
+			// it, since reading a child window directly gives the wrong area.
+			int myX, myY, myTopX, myTopY;
+			Window.GetOrigin(out myX, out myY);
+			Widgy.Toplevel.GdkWindow.GetOrigin(out myTopX, out myTopY);
+			Gdk.Image TempImage = new Gdk.Image(Gdk.ImageType.Normal, Gdk.Visual.Best, HUpper, VUpper);
+			TempImage = Widgy.Toplevel.GdkWindow.GetImage(myX - myTopX, myY - myTopY, HUpper, VUpper);
 
 			DoEvents();
 
@@ -160,20 +176,18 @@ namespace LessonPlanGtk
 			Vadjustment.Value = VValue;
 			Hadjustment.Value = HValue;
 
-			Bitmap myBitmap = new Bitmap(VUpper, HUpper);
+			Bitmap myBitmap = new Bitmap(HUpper, VUpper);
 
-			for (int k = 0; k < VUpper; k++)
+			for (int k = 0; k < HUpper; k++)
 			{
-				for (int l = 0; l < HUpper; l++)
+				for (int l = 0; l < VUpper; l++)
 				{
 					uint pixel = TempImage.GetPixel(k, l);
 
-					// The 32-bit GDK pixel value is used directly as an ARGB colour for each cell.
-					myBitmap.SetPixel(k, l, Color.FromArgb(Convert.ToInt32(pixel)));
+					// The GDK pixel value holds the RGB colour; it is drawn fully opaque.
+					myBitmap.SetPixel(k, l, Color.FromArgb(255, Color.FromArgb(Convert.ToInt32(pixel & 0xFFFFFF))));
 				}
 			}
-
-			myBitmap.Save("C:\\" + Widgy.Name + ".bmp", ImageFormat.Bmp);
 
 			return myBitmap;
 		}
@@ -205,21 +219,24 @@ namespace LessonPlanGtk
 
 		private void printDoc_BeginPrint(object sender, PrintEventArgs e)
 		{
-			GetAllBitmaps();
+			LessonBitmap = GetAllBitmaps();
 			// Resets the column cursor so that every print job starts at the first class.
 			StartClassRow = 0; //used for multiple pages
 		}
 
 
 
+		/// <summary>
+		/// Prints the captured Lesson tab on one page, scaled to fit inside the margins.
+		/// </summary>
 		private void printDoc_PrintPage(object sender, PrintPageEventArgs e)
 		{
+			float myScale = Math.Min(1f, Math.Min((float) e.MarginBounds.Width / LessonBitmap.Width, (float) e.MarginBounds.Height / LessonBitmap.Height));
+			e.Graphics.DrawImage(LessonBitmap, e.MarginBounds.Left, e.MarginBounds.Top, LessonBitmap.Width * myScale, LessonBitmap.Height * myScale);
+
 			e.HasMorePages = false;
 
 			PageNumber++;
-
-			e.HasMorePages = true;
-
 		}
 
 

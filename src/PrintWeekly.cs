@@ -77,6 +77,10 @@ namespace LessonPlanGtk
 
 		private void printDoc_PrintPage(object sender, PrintPageEventArgs e)
 		{
+			// Mono's printing places text in points whatever the page unit, so the page is drawn
+			// in points, scaled to the hundredths of an inch that the layout is measured in.
+			e.Graphics.PageUnit = GraphicsUnit.Point;
+			e.Graphics.ScaleTransform(0.72f, 0.72f);
 			printClasses(e.Graphics, e.MarginBounds.Left, e.MarginBounds.Top, e.MarginBounds.Width, e.MarginBounds.Height);
 
 			e.HasMorePages = false;
@@ -348,6 +352,7 @@ namespace LessonPlanGtk
 		private void printDayTitle(string Data, Graphics myGraphics, int X, int Y, int CellWidth, int CellHeight)
 		{
 			myGraphics.DrawRectangle(Pens.Black, X, Y, CellWidth, CellHeight);
+			System.Drawing.Drawing2D.GraphicsState myPageState = myGraphics.Save();
 
 			Font myFont = new Font("Cosmic Sans", 9);
 			StringFormat format = new StringFormat();
@@ -364,9 +369,9 @@ namespace LessonPlanGtk
 			RectangleF myOutLine = new RectangleF(-Y, X, CellHeight, CellWidth);
 
 			myGraphics.DrawString(Data, myFont, Brushes.Black, myOutLine, format);
-			// The reset is needed because the Graphics object is shared with the rest of the page,
-			// and later cells would otherwise draw rotated.
-			myGraphics.ResetTransform();
+			// The page's own transform is restored because the Graphics object is shared with the
+			// rest of the page, and later cells would otherwise draw rotated.
+			myGraphics.Restore(myPageState);
 		}
 
 		#endregion
