@@ -138,7 +138,7 @@ namespace LessonPlanGtk
 			// visible, 4 name editable, 5 name text, 6 visible-always check, 7 visible-always
 			// label. Every SetValue/GetValue index in this class depends on this order.
 			Type[] ctypes = 
-				{   typeof (Gtk.Image), typeof(System.Data.DataRow), typeof (bool) ,typeof (bool) ,typeof (bool),typeof(string),typeof (bool),typeof(string) };
+				{   typeof (Gdk.Pixbuf), typeof(System.Data.DataRow), typeof (bool) ,typeof (bool) ,typeof (bool),typeof(string),typeof (bool),typeof(string) };
 			
 			// Column 1 holds the FieldsRow; every handler reads the row back through myRowStore,
 			// so it must match the typeof(DataRow) slot above.

@@ -1526,8 +1526,8 @@ namespace LessonPlanGtk
 		#region RecordTravel
 		/// <summary>
 		/// Makes the row at CurrentRowIndex current. It refills the goals, questions, standards and
-		/// materials lists and the custom fields, then rebinds the fixed widgets. With no rows only
-		/// the label changes, but the widgets are still rebound to the old CurrentRow.
+		/// materials lists and the custom fields, then rebinds the fixed widgets. With no rows the
+		/// label says so and the widgets are bound to no row.
 		/// </summary>
 		private void PositionChanged (object sender, EventArgs e)
 		{
@@ -1545,6 +1545,7 @@ namespace LessonPlanGtk
 			else
 			{
 				CurrentRowIndex = 0;
+				CurrentRow = null;
 				RecordPosition.Text = "No Records";
 			}
 
@@ -1793,6 +1794,10 @@ namespace LessonPlanGtk
 					case "LessonPlanGtk.TextViewEx":
 						TextViewEx Box1 = (TextViewEx) myWidgets [i];
 						Box1.SetValue (CurrentRow, Box1.Name);
+						break;
+					case "LessonPlanGtk.TextViewPlus":
+						TextViewPlus Box5 = (TextViewPlus) myWidgets [i];
+						Box5.TextView.SetValue (CurrentRow, Box5.Name);
 						break;
 					case "LessonPlanGtk.ChooseDate":
 						ChooseDate Box2 = (ChooseDate) myWidgets [i];

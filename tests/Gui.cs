@@ -89,6 +89,16 @@ namespace LessonPlanGtk.Tests
 		}
 
 		/// <summary>
+		/// Sends a widget the pointer's entering or leaving it.
+		/// </summary>
+		public static void Cross (Widget Target, Gdk.EventType Type)
+		{
+			IntPtr myEvent = gdk_event_new ((int) Type);
+			Marshal.WriteIntPtr (myEvent, 8, Target.GdkWindow.Handle);
+			Target.ProcessEvent (new Gdk.EventCrossing (myEvent));
+		}
+
+		/// <summary>
 		/// Chooses the item with this label in a menu that is popped up.
 		/// </summary>
 		public static void ChoosePopped (string Label)
