@@ -43,7 +43,6 @@ namespace LessonPlanGtk
             // The description line is drawn one font height plus 2 pixels below the date line, and
             // NoWrap keeps it on a single line.
             g.DrawString(description, regFont, System.Drawing.Brushes.DarkBlue, b.Height / 2, regFont.Height + 2, sf);
-            g.DrawImage(b, g.VisibleClipBounds);
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             // The bitmap goes to Gtk through an in-memory TIFF stream, and the stream is rewound
             // to 0 first so the Pixbuf reads from the beginning.
