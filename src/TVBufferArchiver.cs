@@ -29,18 +29,20 @@ namespace LessonPlanGtk
 			{
 				TextIter myEnd = myIter;
 				myEnd.ForwardChar ();
+				string myTags = TagNames (myIter, false);
+				string myFonts = TagNames (myIter, true);
 				if (myIter.Pixbuf != null)
 				{
-					WriteRun (myWriter, "Picture", myIter, Convert.ToBase64String (myIter.Pixbuf.SaveToBuffer ("png")));
+					WriteRun (myWriter, "Picture", myTags, myFonts, Convert.ToBase64String (myIter.Pixbuf.SaveToBuffer ("png")));
 				}
 				else
 				{
 					// A run goes on while the tags stay the same and no picture comes.
-					while (! myEnd.IsEnd && myEnd.Pixbuf == null && TagNames (myEnd, false) == TagNames (myIter, false) && TagNames (myEnd, true) == TagNames (myIter, true))
+					while (! myEnd.IsEnd && myEnd.Pixbuf == null && TagNames (myEnd, false) == myTags && TagNames (myEnd, true) == myFonts)
 					{
 						myEnd.ForwardChar ();
 					}
-					WriteRun (myWriter, "Text", myIter, Buffer.GetText (myIter, myEnd, true));
+					WriteRun (myWriter, "Text", myTags, myFonts, Buffer.GetText (myIter, myEnd, true));
 				}
 				myIter = myEnd;
 			}
@@ -110,16 +112,16 @@ namespace LessonPlanGtk
 			}
 		}
 
-		private static void WriteRun (XmlWriter Writer, string Element, TextIter Iter, string Content)
+		private static void WriteRun (XmlWriter Writer, string Element, string Tags, string Fonts, string Content)
 		{
 			Writer.WriteStartElement (Element);
-			if (TagNames (Iter, false) != "")
+			if (Tags != "")
 			{
-				Writer.WriteAttributeString ("Tags", TagNames (Iter, false));
+				Writer.WriteAttributeString ("Tags", Tags);
 			}
-			if (TagNames (Iter, true) != "")
+			if (Fonts != "")
 			{
-				Writer.WriteAttributeString ("Fonts", TagNames (Iter, true));
+				Writer.WriteAttributeString ("Fonts", Fonts);
 			}
 			Writer.WriteString (Content);
 			Writer.WriteEndElement ();
