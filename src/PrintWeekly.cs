@@ -51,6 +51,9 @@ namespace LessonPlanGtk
 				myPrinterSettings = printDialog1.PrinterSettings;
 				printDoc.Print();
 			}
+			// Windows Forms closes the print dialog and the "Printing" status window only when its
+			// messages are processed, which GTK's main loop does not do.
+			System.Windows.Forms.Application.DoEvents();
 		}
 
 

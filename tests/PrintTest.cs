@@ -20,7 +20,8 @@ namespace LessonPlanGtk.Tests
 		}
 
 		/// <summary>
-		/// Runs Print, answers its print dialog with OK and returns the PDF the job wrote.
+		/// Runs Print, answers its print dialog with OK, checks that no "Printing" status window is
+		/// left on screen and returns the PDF the job wrote.
 		/// </summary>
 		static string PrintToPDF (System.Action Print)
 		{
@@ -40,6 +41,7 @@ namespace LessonPlanGtk.Tests
 			};
 			myTimer.Start ();
 			Print ();
+			Assert.Equal ("", Run ("xdotool", "search --onlyvisible --name ^Printing$"));
 			for (int i = 0; i < 300; i++)
 			{
 				string myNew = Directory.Exists (myFolder) ? Directory.GetFiles (myFolder).Except (myBefore).FirstOrDefault () : null;
