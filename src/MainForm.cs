@@ -2305,6 +2305,9 @@ namespace LessonPlanGtk
 				{
 					return;
 				}
+				// With the focus on the notebook itself, the next page does not get back the
+				// widget last focused on it, so its search starts at its first widget.
+				LessonTabControl.GrabFocus ();
 				LessonTabControl.Page += 1;
 			}
 		}

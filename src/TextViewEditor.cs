@@ -6,7 +6,7 @@ namespace LessonPlanGtk
 {
 	/// <summary>
 	/// Menu bar and toolbar shared by every TextViewEx; commands act on TextView, which is set when
-	/// an editor gains focus, so it is null until then.
+	/// an editor gains focus, so it is null until then and both stay insensitive.
 	/// </summary>
 	public class TextViewEditor : Toolbar
 	{
@@ -41,6 +41,11 @@ namespace LessonPlanGtk
 		internal MenuItem ToolsItem = new MenuItem("_Tools");
 		internal Gtk.Menu ToolsMenu = new Gtk.Menu();
 		internal ImageMenuItem ItemInsertPic = new ImageMenuItem("Insert Picture");
+
+		// The selection the Font dialog was opened on, which OpenFont tags.
+		private Gtk.TextIter FontStart, FontEnd;
+		// True while FontMenuPopup sets the check items, whose activate must not toggle a tag.
+		private bool SettingChecks = false;
 
 		public TextViewEditor ()
 		{
@@ -92,6 +97,7 @@ namespace LessonPlanGtk
 
 			// Build out the Toolbar
 			CreateToolbar();
+			this.Sensitive = MainMenu.Sensitive = false;
 		}
 
 		/// <summary>
@@ -103,15 +109,14 @@ namespace LessonPlanGtk
 		}
 
 		private void ItemChangeFont_Clicked (object sender, EventArgs e) {
-			Gtk.TextIter start, end;
 			// With no selection both iterators sit at the cursor, so the preview is empty and the
-			// tag covers no text.
-			TextView.Buffer.GetSelectionBounds (out start, out end);
+			// tag covers no text. They are kept, as the dialog can take the selection away.
+			TextView.Buffer.GetSelectionBounds (out FontStart, out FontEnd);
 			Gtk.FontSelectionDialog FontDialog = new Gtk.FontSelectionDialog ("Choose your Font");
 			// The dialog starts from the font of the first tag at the selection start, if there is
 			// one.
-			if (start.Tags.Length > 0) FontDialog.SetFontName (start.Tags[0].FontDesc.ToString ());
-			FontDialog.PreviewText = TextView.Buffer.GetText (start, end, false);
+			if (FontStart.Tags.Length > 0) FontDialog.SetFontName (FontStart.Tags[0].FontDesc.ToString ());
+			FontDialog.PreviewText = TextView.Buffer.GetText (FontStart, FontEnd, false);
 			FontDialog.Response += new Gtk.ResponseHandler (this.OpenFont);
 			// Run blocks until the dialog closes; OpenFont handles the response and destroys the
 			// dialog.
@@ -122,15 +127,13 @@ namespace LessonPlanGtk
 			Gtk.FontSelectionDialog FontDialog = (Gtk.FontSelectionDialog) sender;
 			if (((int)args.ResponseId) == ((int)Gtk.ResponseType.Ok)) {
 				try {
-					Gtk.TextIter start, end;
-					TextView.Buffer.GetSelectionBounds (out start, out end);
 					// Each choice creates a new tag without a name, so fonts do not collide in the
 					// buffer's table, and only OK applies it.
 					Gtk.TextTag tagFont = new Gtk.TextTag (null);
 					TextView.Buffer.TagTable.Add (tagFont);
 					Pango.FontDescription FontDesc = Pango.FontDescription.FromString (FontDialog.FontName);
 					tagFont.FontDesc = FontDesc;
-					TextView.Buffer.ApplyTag (tagFont, start, end);
+					TextView.Buffer.ApplyTag (tagFont, FontStart, FontEnd);
 					// A tag raises no Changed of its own, so the view is told to store the font.
 					GLib.Signal.Emit (TextView.Buffer, "changed");
 					// Besides tagging the selection, this sets the font of the whole view.
@@ -151,6 +154,7 @@ namespace LessonPlanGtk
 		/// it away.
 		/// </summary>
 		private void SetActiveTag (string tag_name) {
+			if (SettingChecks) return;
 			TextView.GrabFocus ();
 			TVBuffer buff = (TVBuffer) TextView.Buffer;
 			buff.SetActiveTag (tag_name);
@@ -270,12 +274,15 @@ namespace LessonPlanGtk
 		}
 
 		/// <summary>
-		/// Check states follow the buffer's active tags, so the menu shows the current formatting.
+		/// Check states follow the buffer's active tags, so the menu shows the current formatting
+		/// without applying it.
 		/// </summary>
 		private void FontMenuPopup (object sender, EventArgs e) {
+			SettingChecks = true;
 			ItemUnderline.Active = TextView.newBuffer.IsActiveTag ("underline");
 			ItemDoubleUnderline.Active = TextView.newBuffer.IsActiveTag ("doubleunderline");
 			ItemItalic.Active = TextView.newBuffer.IsActiveTag ("italic");
+			SettingChecks = false;
 		}
 	}
 }

@@ -131,6 +131,7 @@ namespace LessonPlanGtk
 				// Focus points the shared toolbar at this view, so later commands apply to
 				// whichever editor was focused last.
 				EditToolBar.TextView = this;
+				EditToolBar.Sensitive = EditToolBar.MainMenu.Sensitive = true;
 				EditToolBar.ShowAll ();
 				EditToolBar.MainMenu.Show ();
 			}

@@ -32,6 +32,12 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal ("Baking a Cake", myForm.CurrentRow.Source);
 			Assert.Equal (1, myForm.LessonTabControl.CurrentPage);
 			Assert.Equal (1, myForm.GoalsTreeView.List.Selection.CountSelectedRows ());
+			myForm.FindBar.NextBtn.Click ();
+			Assert.Equal (3, myForm.LessonTabControl.CurrentPage);
+			myForm.LessonTabControl.CurrentPage = 0;
+			myFind.Text = "draw";
+			myForm.FindBar.NextBtn.Click ();
+			Assert.Equal (1, myForm.LessonTabControl.CurrentPage);
 			Gui.Click (Gui.Find<ToolButton> (myForm.FindBar).First ());
 			Assert.False (myForm.FindBar.Visible);
 			myForm.Destroy ();

@@ -19,6 +19,7 @@ namespace LessonPlanGtk.Tests
 			MainForm myForm = Gui.Start ();
 			TextViewEditor myTools = myForm.TextEditToolbar;
 			TextView myPurpose = ((TextViewPlus) myForm.myCustoms [0]).TextView;
+			Assert.False (myTools.Sensitive || myTools.MainMenu.Sensitive, "no box has had focus yet");
 			myPurpose.GrabFocus ();
 			myPurpose.Buffer.InsertAtCursor ("one two three\nmiddle");
 
@@ -32,17 +33,20 @@ namespace LessonPlanGtk.Tests
 			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (myPicture));
 			myTools.ItemInsertPic.Activate ();
 			Select (myPurpose, 0, 3);
-			Gui.Answer<FontSelectionDialog> (ResponseType.Ok, myDialog => myDialog.SetFontName ("Serif Bold 14"));
+			Gui.Answer<FontSelectionDialog> (ResponseType.Ok, myDialog => { myDialog.SetFontName ("Serif Bold 14"); Gui.Find<Entry> (myDialog).Last ().SelectRegion (0, -1); });
 			myTools.ItemChangeFont.Activate ();
 			Gui.Click (myForm.BtnNewRecord);
 			Gui.Click (myForm.BtnFirstRecord);
 			myPurpose = ((TextViewPlus) myForm.myCustoms [0]).TextView;
 			AssertFormatted (myPurpose.Buffer);
-			Select (myPurpose, 5, 5);
+			Select (myPurpose, 4, 7);
 			myPurpose.GrabFocus ();
 			myTools.FontItem.Activate ();
 			Assert.True (myTools.ItemItalic.Active);
 			Assert.False (myTools.ItemUnderline.Active);
+			Select (myPurpose, 14, 20);
+			myTools.FontItem.Activate ();
+			Assert.False (myTools.ItemItalic.Active);
 
 			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => { myDialog.SetCurrentFolder (myFolder); myDialog.CurrentName = "rich.lp1"; });
 			myForm.FileItem.ItemSaveAs.Activate ();
