@@ -301,6 +301,12 @@ namespace LessonPlanGtk
 				BtnEdit.Sensitive = true;
 				BtnDelete.Sensitive = true;
 			}
+			else
+			{
+				// Nothing is selected, so there is no class to edit or delete.
+				BtnEdit.State = Gtk.StateType.Insensitive;
+				BtnDelete.State = Gtk.StateType.Insensitive;
+			}
 		}
 		
 		/// <summary>

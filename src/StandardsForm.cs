@@ -443,14 +443,7 @@ namespace LessonPlanGtk
 			}
 
 			// update standards count...
-			if (StandardsDataView.Count == StandardsData.Standards.Count)
-			{
-				StandardCount.Text = "Total: " + StandardsData.Standards.Count.ToString();
-			}
-			else
-			{
-				StandardCount.Text = "Viewing " + StandardsDataView.Count.ToString() + " out of " + StandardsData.Standards.Count.ToString();
-			}
+			ShowCount();
 			
 			// loop through standards dataview and add appropriately
 			for(int i = 0; i < this.StandardsDataView.Count; i++)
@@ -458,6 +451,21 @@ namespace LessonPlanGtk
 				// Each row is inserted from the top level down, reusing existing group nodes. Rows
 				// that share subject, level and so on end up under one node.
 				AddRow(StandardsDataView[i].Row, Tree.Columns[0], 0, NumofParents);				
+			}
+		}
+
+		/// <summary>
+		/// Shows how many standards there are, and how many of them the region filter shows.
+		/// </summary>
+		private void ShowCount()
+		{
+			if (StandardsDataView.Count == StandardsData.Standards.Count)
+			{
+				StandardCount.Text = "Total: " + StandardsData.Standards.Count.ToString();
+			}
+			else
+			{
+				StandardCount.Text = "Viewing " + StandardsDataView.Count.ToString() + " out of " + StandardsData.Standards.Count.ToString();
 			}
 		}
 
@@ -613,6 +621,12 @@ namespace LessonPlanGtk
 					((Gtk.Widget)BtnEdit).Sensitive = true;
 					((Gtk.Widget)BtnDelete).Sensitive = true;
 				}
+			}
+			else
+			{
+				// Nothing is selected, so there is no standard to edit or delete.
+				((Gtk.Widget)BtnEdit).State = StateType.Insensitive;
+				((Gtk.Widget)BtnDelete).State = StateType.Insensitive;
 			}
 		}
 		
@@ -801,6 +815,9 @@ namespace LessonPlanGtk
 			{
                 LessonStandards.StandardsRow myStandards;
 				
+				// The group an edited standard leaves, pruned once the standard is back in the tree.
+				TreeIter Top = new TreeIter();
+				bool HasParent = false;
 				// Add or edit mode is decided from the dialog title set in AddClicked.
 				if (AddStandard.Title.IndexOf("Add") != -1)
 				{
@@ -817,6 +834,7 @@ namespace LessonPlanGtk
 					myStandards = (LessonStandards.StandardsRow)myStore.GetValue(myRowIter, myRowStore);
 					SetRowValues(myStandards, AddStandard);
 					// remove node...
+					HasParent = myStore.IterParent(out Top, myRowIter);
 					myStore.Remove(ref myRowIter);
 					myRowIter.Free();
 				}
@@ -851,6 +869,12 @@ namespace LessonPlanGtk
 						}
 					}
 				}
+				// A tree rebuilt for another region holds no empty groups, and Top is not in it.
+				if (HasParent == true && ((TreeStore)this.Tree.Model).IterIsValid(Top) == true)
+				{
+					RemoveEmptyParentIters(Top);
+				}
+				ShowCount();
 			}
 			AddStandard.Destroy();
 		}
@@ -900,6 +924,7 @@ namespace LessonPlanGtk
 					// Delete marks the row as deleted (or drops it if it was newly added). The
 					// change reaches the file only when the data is saved.
 					myStandards.Delete();
+					ShowCount();
 				}
 			}
 			DeleteStandard.Destroy();
@@ -1243,6 +1268,7 @@ namespace LessonPlanGtk
 			}
 			// The progress row is removed whether or not the import succeeded.
 			myHBox.Destroy();
+			ShowCount();
 		}
 		#endregion
 		

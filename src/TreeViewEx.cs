@@ -286,8 +286,10 @@ namespace LessonPlanGtk
 					myDialog.TextViewExs[i].TextView.Buffer.Text = myRow[myDialog.TextViewExs[i].Name].ToString();
 				}
 				
+				// The combo boxes get the row's text without being bound to it, so Cancel leaves the
+				// row as it was and OK stores them through SetRowValues.
 				for (int i=0; i< myDialog.ComboBoxEntryExs.Length; i++){
-					myDialog.ComboBoxEntryExs[i].SetValue(myRow);
+					myDialog.ComboBoxEntryExs[i].myEntry.Text = myRow[myDialog.ComboBoxEntryExs[i].Name].ToString();
 				}
 
 			}
@@ -326,10 +328,15 @@ namespace LessonPlanGtk
 					SetRowValues(myRow, myDialog);
 					
 					// An edited row is removed and appended again, so it moves into the right
-					// group if the grouping value changed.
+					// group if the grouping value changed; a group it leaves empty is removed.
+					TreeIter myParentIter;
+					bool myParentIter_sucessfull = myStore.IterParent(out myParentIter, myIter);
 					myStore.Remove(ref myIter);
 					myIter.Free();
 					TreeIter newIter = AddSingleIterRow(myRow);
+					if (myParentIter_sucessfull){
+						RemoveEmptyParentIters(myParentIter);
+					}
 					
 					List.Selection.SelectIter(newIter);	
 				}
@@ -732,6 +739,11 @@ namespace LessonPlanGtk
 					BtnDelete.Sensitive = true;
 					BtnOpen.Sensitive = true;
 				}
+			}else{
+				// Nothing is selected, so there is no row to edit, delete or open.
+				BtnEdit.State  = StateType.Insensitive;
+				BtnDelete.State  = StateType.Insensitive;
+				BtnOpen.State  = StateType.Insensitive;
 			}
 		}
 		

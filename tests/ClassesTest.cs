@@ -30,11 +30,13 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal (2, myForm.myWeekly.WeeklyBox.Children.Length);
 			Assert.Equal (14, myForm.Lessons1.Plans.Count);
 
+			bool mySensitive = true;
 			Gui.Answer<ClassesForm> (ResponseType.Ok, myDialog =>
 			{
 				myDialog.tv.Selection.SelectPath (new TreePath ("0"));
 				Gui.Answer<Dialog> (ResponseType.Yes);
 				Gui.Click (myDialog.BtnDelete);
+				mySensitive = myDialog.BtnEdit.Sensitive || myDialog.BtnDelete.Sensitive;
 			});
 			Gui.Find<Button> (myForm.myWeekly.myToolbar).Single (myButton => Gui.Find<Label> (myButton).Any (myLabel => myLabel.Text == "Edit Classes")).Click ();
 
@@ -42,6 +44,7 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal (1, myForm.myWeekly.WeeklyBox.Children.Length);
 			Assert.Equal ("Algebra", Gui.Find<Label> (myForm.myWeekly.lbClassBox).Single ().Text);
 			Assert.Equal (7, myForm.Lessons1.Plans.Count);
+			Assert.False (mySensitive, "nothing is selected after the delete");
 			myForm.Destroy ();
 		}
 	}

@@ -35,6 +35,15 @@ namespace LessonPlanGtk.Tests
 			Gui.Click (myGoals.BtnDelete);
 			Assert.Equal (new[] { "Skill-", "Count" }, myShown);
 			Assert.Equal (new[] { "Quarters" }, myLesson.GetGoalsRows ().Select (myGoal => myGoal.Description).ToArray ());
+			Assert.False (myGoals.BtnEdit.Sensitive || myGoals.BtnDelete.Sensitive || myGoals.BtnOpen.Sensitive, "nothing is selected");
+			myGoals.List.ExpandAll ();
+			myGoals.List.Selection.SelectPath (new TreePath ("0:0"));
+			Gui.Answer<DialogEx> (ResponseType.Cancel, myDialog => myDialog.ComboBoxEntryExs [0].myEntry.Text = "Other");
+			Gui.Click (myGoals.BtnEdit);
+			Assert.Equal ("Content", myLesson.GetGoalsRows ().Single ().Type);
+			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => myDialog.ComboBoxEntryExs [0].myEntry.Text = "Other");
+			Gui.Click (myGoals.BtnEdit);
+			Assert.Equal (1, myGoals.List.Model.IterNChildren ());
 
 			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => { myDialog.TextViews [0].Buffer.Text = "Why?"; myDialog.TextViews [1].Buffer.Text = "Because."; });
 			Gui.Click (myForm.QuestionsTreeView.BtnAdd);

@@ -56,8 +56,9 @@ namespace LessonPlanGtk.Tests
 			myForm.Regions.Active = 2;
 			Assert.Equal ("Viewing 1 out of 2", myForm.StandardCount.Text);
 			Select (myForm, "0:0:0:0");
-			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => myDialog.Entries [4].Text = "TX.2");
+			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => { myDialog.Entries [1].Text = "Art"; myDialog.Entries [4].Text = "TX.2"; });
 			Gui.Click (myForm.BtnEdit);
+			Assert.Equal (1, myForm.Tree.Model.IterNChildren ());
 			myForm.Regions.Active = 0;
 
 			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => { myDialog.SetCurrentFolder (myFolder); myDialog.CurrentName = "out.txt"; });
@@ -66,6 +67,8 @@ namespace LessonPlanGtk.Tests
 			Gui.Answer<DialogEx> (ResponseType.Ok);
 			Gui.Click (myForm.BtnDelete);
 			Assert.Equal (new[] { "OH.1" }, myForm.StandardsData.Standards.Rows.Cast<LessonStandards.StandardsRow> ().Select (myRow => myRow.Standard).ToArray ());
+			Assert.False (myForm.BtnEdit.Sensitive || myForm.BtnDelete.Sensitive, "nothing is selected");
+			Assert.Equal ("Total: 1", myForm.StandardCount.Text);
 			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (Path.Combine (myFolder, "out.lps")));
 			Gui.Click (Gui.Find<ToolButton> (myForm).Single (myButton => myButton.Label == "Import"));
 			Assert.Equal (new[] { "1 OH.1", "2 TX.2" }, myForm.StandardsData.Standards.Rows.Cast<LessonStandards.StandardsRow> ().Select (myRow => myRow.StandardID + " " + myRow.Standard).ToArray ());
