@@ -95,8 +95,10 @@ namespace LessonPlanGtk
 			
 			SetupList();
 			
-			//Add all the field records to the tree as custom records.
-			foreach(LessonData.FieldsRow rowfield in myLessons.Options[0].GetChildRows(myLessons.Options.ChildRelations[myLessons.Options.TableName + "_" +  myLessons.Fields.TableName]))
+			//Add all the field records to the tree as custom records, in their stored Order.
+			LessonData.FieldsRow[] FieldRows = (LessonData.FieldsRow[]) myLessons.Options[0].GetChildRows(myLessons.Options.ChildRelations[myLessons.Options.TableName + "_" +  myLessons.Fields.TableName]);
+			Array.Sort(FieldRows, delegate(LessonData.FieldsRow First, LessonData.FieldsRow Second) { return First.Order.CompareTo(Second.Order); });
+			foreach(LessonData.FieldsRow rowfield in FieldRows)
 			{
 				AddCustomRow(rowfield);
 			}
@@ -362,12 +364,13 @@ namespace LessonPlanGtk
 				Boolean Active =(Boolean) lstore.GetValue(iter,6);
 				LessonData.FieldsRow CurrRow = (LessonData.FieldsRow) lstore.GetValue(iter,myRowStore);
 				
-				// Turning visible-always off only re-shows the "Add" check; the FieldsRow Visible
-				// flag is not cleared here.
+				// Turning visible-always off re-shows the "Add" check and clears the FieldsRow
+				// Visible flag.
 				if(Active)
 				{
 					lstore.SetValue(iter,6,false);
 					lstore.SetValue(iter,3,true);	//Is Editable
+					CurrRow.Visible =false;
 				}
 				else
 				{

@@ -866,7 +866,8 @@ namespace LessonPlanGtk
 				//
 				// Create backup Copy
 				//
-				string BackupName = FileName.Replace (".lp1", DateTime.Now.ToShortDateString ().Replace ("/", "_") + "_backup.xml");
+				// The backup is always a new file beside the opened one, whatever its extension.
+				string BackupName = FileName.Replace (".lp1", "") + DateTime.Now.ToShortDateString ().Replace ("/", "_") + "_backup.xml";
 				
 				if (System.IO.File.Exists (BackupName))
 				{
@@ -1178,6 +1179,8 @@ namespace LessonPlanGtk
 				myWeekly.CreateWeeklyPage ();
 			
 				LessonTreeView.FillList (null, Lessons1.Lessons.Class_NameColumn.ColumnName, false);
+				// An opened file starts at its first lesson.
+				CurrentRowIndex = 0;
 				PositionChanged (this, new EventArgs ());
 				IsEdited = false;
 			}
@@ -1527,7 +1530,7 @@ namespace LessonPlanGtk
 		/// <summary>
 		/// Makes the row at CurrentRowIndex current. It refills the goals, questions, standards and
 		/// materials lists and the custom fields, then rebinds the fixed widgets. With no rows the
-		/// label says so and the widgets are bound to no row.
+		/// label says so, the custom boxes are removed and the widgets are bound to no row.
 		/// </summary>
 		private void PositionChanged (object sender, EventArgs e)
 		{
@@ -1547,6 +1550,7 @@ namespace LessonPlanGtk
 				CurrentRowIndex = 0;
 				CurrentRow = null;
 				RecordPosition.Text = "No Records";
+				RemoveALLcustom ();
 			}
 
 			changeTextEntries ();

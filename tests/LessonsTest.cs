@@ -96,16 +96,20 @@ namespace LessonPlanGtk.Tests
 				myDialog.tv.Selection.SelectPath (new TreePath ("1"));
 				myDefaultDeletable = myDialog.BtnDelete.Sensitive;
 				myDialog.tv.Selection.UnselectAll ();
-				myDialog.tv.Selection.SelectPath (new TreePath ("6"));
+				myDialog.tv.Selection.SelectPath (new TreePath ("0"));
+				GLib.Signal.Emit (myDialog.tv.Columns [2].CellRenderers [1], "toggled", "0");
+				GLib.Signal.Emit (myDialog.tv.Columns [2].CellRenderers [1], "toggled", "0");
 				Gui.Answer<Dialog> (ResponseType.No);
 				Gui.Click (myDialog.BtnDelete);
 			});
 			myAddField.Click ();
 			Assert.False (myDefaultDeletable);
+			Assert.Equal ("Practice", ((TextViewPlus) myForm.myCustoms [0]).Name);
+			Assert.False (myForm.Lessons1.Fields.Rows.Cast<LessonData.FieldsRow> ().Single (myField => myField.FieldName == "Practice").Visible);
 			Assert.Contains ("Practice", myForm.Lessons1.Fields.Rows.Cast<LessonData.FieldsRow> ().Select (myField => myField.FieldName));
 			Gui.Answer<FieldsForm> (ResponseType.Ok, myDialog =>
 			{
-				myDialog.tv.Selection.SelectPath (new TreePath ("6"));
+				myDialog.tv.Selection.SelectPath (new TreePath ("0"));
 				Gui.Answer<Dialog> (ResponseType.Yes);
 				Gui.Click (myDialog.BtnDelete);
 			});
@@ -175,6 +179,14 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal (new[] { "1 of 3", "Fractions" }, new[] { myForm.RecordPosition.Text, myForm.LessonTitle.Text });
 			Gui.Click (myForm.BtnLastRecord);
 			Assert.Equal ("Decimals and more", myForm.LessonTitle.Text);
+			string myOne = Path.Combine (myFolder, "one.lp1");
+			File.WriteAllText (myOne, "<LessonData><Lessons><Lesson_x0020_ID>1</Lesson_x0020_ID><Title>Only</Title></Lessons><Options><Fields><FieldName>Purpose</FieldName>"
+				+ "<Custom>false</Custom><Visible>true</Visible><Order>0</Order></Fields></Options><About><ProductVersion>101.4.1.2</ProductVersion></About></LessonData>");
+			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (myOne));
+			myForm.FileItem.ItemOpen.Activate ();
+			Assert.Equal (new[] { "1 of 1", "Only" }, new[] { myForm.RecordPosition.Text, myForm.LessonTitle.Text });
+			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (myFile));
+			myForm.FileItem.ItemOpen.Activate ();
 			Assert.Equal (new[] { "Lesson Plan 101", "101.4.1.2" }, new[] { myForm.Lessons1.About [0].ProductName, myForm.Lessons1.About [0].ProductVersion });
 			Assert.Single (Directory.GetFiles (myFolder, "plans*_backup.xml"));
 			TreeModel myTree = myForm.LessonTreeView.List.Model;
@@ -184,12 +196,14 @@ namespace LessonPlanGtk.Tests
 
 			myForm.FileItem.ItemClose.Activate ();
 			Assert.Equal (new[] { "1 of 1", "", "File NOT Saved!" }, new[] { myForm.RecordPosition.Text, myForm.LessonTitle.Text, myForm.Statusbar1.lbFileName.Text });
-			string myOther = Path.Combine (myFolder, "notes.lp1");
+			string myOther = Path.Combine (myFolder, "notes.txt");
 			File.WriteAllText (myOther, "<Notes><Note>Not a lesson plan</Note></Notes>");
 			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (myOther));
 			myForm.FileItem.ItemOpen.Activate ();
 			Assert.Equal ("No Records", myForm.RecordPosition.Text);
 			Assert.Equal (0, myForm.Lessons1.Lessons.Count);
+			Assert.Equal ("<Notes><Note>Not a lesson plan</Note></Notes>", File.ReadAllText (myOther));
+			Assert.Empty (myForm.myCustoms);
 
 			GLib.Timeout.Add (10, delegate
 			{
