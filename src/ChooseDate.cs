@@ -73,6 +73,8 @@ namespace LessonPlanGtk
 				// parsing the label text.
 				WeeklyCalendar.Date = DateTime.Parse(currentDate.Text);
 			WeeklyCalendar.DaySelectedDoubleClick -= DaySelectedHandler;
+				// The shared calendar is taken out, so closing the window does not destroy it.
+				myDialog.Remove(WeeklyCalendar);
 			}
 			/// <summary>
 			/// Losing focus also counts as choosing, so clicking elsewhere accepts the date in the
@@ -80,6 +82,9 @@ namespace LessonPlanGtk
 			/// </summary>
 			private void DaySelected()
 			{
+				// The shared calendar is taken out first, so destroying the window leaves it for
+				// the next popup.
+				myDialog.Remove(WeeklyCalendar);
 				myDialog.Destroy();
 			// The double-click handler is removed each time because each click reattaches it to
 			// the shared calendar.

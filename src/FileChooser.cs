@@ -45,9 +45,11 @@ namespace LessonPlanGtk
 			filt.Name = "Word Document";
 			filt.AddPattern("*.doc");
 			fc.AddFilter(filt);
+			filt = new FileFilter();
 			filt.Name = "Lesson Plan 101";
 			filt.AddPattern("*.lp1");
 			fc.AddFilter(filt);
+			filt = new FileFilter();
 			filt.Name = "Lesson Plan Standards";
 			filt.AddPattern("*.lps");
 			fc.AddFilter(filt);

@@ -8,8 +8,8 @@ namespace LessonPlanGtk
 	public class FindOS
 	{
 		/// <summary>
-		/// Any OS string not matching "linux" or "macintosh" stays 0 and is treated as the Windows
-		/// case.
+		/// Any OS string not matching "linux", "unix" (as Mono reports Linux) or "macintosh" stays 0
+		/// and is treated as the Windows case.
 		/// </summary>
 		int OS = 0;	//0 Dos 1 Linux 2 Mac
 
@@ -24,7 +24,7 @@ namespace LessonPlanGtk
 			
 			
 			//Which OS
-			if(OSName.IndexOf("linux") !=-1)
+			if(OSName.IndexOf("linux") !=-1 || OSName.IndexOf("unix") !=-1)
 			{
 				OS=1;
 			}
@@ -43,8 +43,7 @@ namespace LessonPlanGtk
 				case 1:
 					return Directory.GetCurrentDirectory() +  "/" +  filename;
 				case 2:
-					// Mac (2) uses the backslash separator like case 0.
-					return Directory.GetCurrentDirectory() +  "\\" +  filename;
+					return Directory.GetCurrentDirectory() +  "/" +  filename;
 				default:
 					return "";
 			

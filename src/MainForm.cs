@@ -850,9 +850,9 @@ namespace LessonPlanGtk
 
 			if (System.IO.File.Exists (OrigFileName))
 			{
-				// When switching to another file, the load is abandoned if CloseFile reports
-				// unsaved edits. Reopening the current file skips this check.
-				if (FileName != "" & FileName != OrigFileName)
+				// When switching to another file, or from a new unsaved one, the load is abandoned
+				// if CloseFile reports unsaved edits. Reopening the current file skips this check.
+				if (FileName != OrigFileName)
 				{
 					if (! CloseFile (FileName))
 					{
@@ -1027,8 +1027,12 @@ namespace LessonPlanGtk
 						for (int i = 0; i < Lessons1.Plans.Rows.Count; i++)
 						{
 							LessonData.PlansRow row = Lessons1.Plans[i];
-							TVBufferArchiver.DecodeHTML(hold, rtf2htmlNET.ConvertText.rtf2html3(row.Description.ToString(), ref DocType));
-							row.Description = TVBufferArchiver.CodeXML(hold);
+							// A plan without a description has nothing to convert.
+							if (! row.IsDescriptionNull ())
+							{
+								TVBufferArchiver.DecodeHTML(hold, rtf2htmlNET.ConvertText.rtf2html3(row.Description.ToString(), ref DocType));
+								row.Description = TVBufferArchiver.CodeXML(hold);
+							}
 						}
 
 						
@@ -1135,6 +1139,9 @@ namespace LessonPlanGtk
 						catch (Exception e)
 						{
 							System.Console.WriteLine (e.Message);
+							// What was read is shown, but a Save asks for a name rather than
+							// overwriting the file that failed to load.
+							FileName = "";
 						}
 						finally
 						{
@@ -1160,6 +1167,9 @@ namespace LessonPlanGtk
 						catch (Exception e)
 						{
 							System.Console.WriteLine (e.Message);
+							// What was read is shown, but a Save asks for a name rather than
+							// overwriting the file that failed to load.
+							FileName = "";
 						}
 						finally
 						{
@@ -2456,6 +2466,8 @@ namespace LessonPlanGtk
 			bool HasParent = myStore.IterParent(out Parent, Iter);
 			if (HasParent)
 			{
+				// A failed IterNext leaves the iter invalid, so the climb goes on from a copy.
+				Gtk.TreeIter UpIter = Parent;
 				bool HasNextParent = myStore.IterNext (ref Parent);
 				if (HasNextParent)
 				{
@@ -2463,7 +2475,7 @@ namespace LessonPlanGtk
 				}
 				else
 				{
-					return GetNextParent (myStore, Parent, out Parent);
+					return GetNextParent (myStore, UpIter, out Parent);
 				}
 			}
 			else

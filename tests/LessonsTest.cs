@@ -31,8 +31,11 @@ namespace LessonPlanGtk.Tests
 				Field (myForm, myName).Text = myName + " text";
 			}
 			ChooseDate myDate = myForm.myWidgets.OfType<ChooseDate> ().Single ();
+			bool myCalendarDestroyed = false;
+			myDate.WeeklyCalendar.Destroyed += delegate { myCalendarDestroyed = true; };
 			PickDate (myDate, new DateTime (2026, 3, 2));
 			PickDate (myDate, new DateTime (2026, 3, 4));
+			Assert.False (myCalendarDestroyed, "the popup keeps the shared calendar");
 
 			Assert.Equal (Fields.Select (myName => myName + " text"), Fields.Select (myName => myForm.CurrentRow [myName]));
 			Assert.Equal (new DateTime (2026, 3, 4), myForm.CurrentRow.Date);
@@ -204,6 +207,11 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal (0, myForm.Lessons1.Lessons.Count);
 			Assert.Equal ("<Notes><Note>Not a lesson plan</Note></Notes>", File.ReadAllText (myOther));
 			Assert.Empty (myForm.myCustoms);
+			string myBroken = Path.Combine (myFolder, "broken.lp1");
+			File.WriteAllText (myBroken, "<LessonData><Lessons><Lesson_x0020_ID>one</Lesson_x0020_ID></Lessons><About><ProductVersion>101.4.1.2</ProductVersion></About></LessonData>");
+			Gui.Answer<FileChooserDialog> (ResponseType.Ok, myDialog => myDialog.SetFilename (myBroken));
+			myForm.FileItem.ItemOpen.Activate ();
+			Assert.Equal ("File NOT Saved!", myForm.Statusbar1.lbFileName.Text);
 
 			GLib.Timeout.Add (10, delegate
 			{

@@ -58,8 +58,11 @@ namespace LessonPlanGtk.Tests
 			string myDocument = Path.Combine (myFolder, "sheet.txt");
 			File.WriteAllText (myDocument, "worksheet");
 			TreeViewEx myMaterials = myForm.MaterialsTreeView;
+			string[] myFilters = null;
 			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog =>
 			{
+				Gui.Answer<FileChooserDialog> (ResponseType.Cancel, myChooser => myFilters = myChooser.Filters.Select (myFilter => myFilter.Name).ToArray ());
+				Gui.Find<Button> ((Container) myDialog.Entries [1].Parent).Single ().Click ();
 				string[] myValues = { "Pie sheet", myDocument, "Book", "Shelf 2" };
 				for (int i = 0; i < 4; i++)
 				{
@@ -70,6 +73,7 @@ namespace LessonPlanGtk.Tests
 				myDialog.TextViewExs [1].TextView.Buffer.Text = "1. Cut a pie";
 			});
 			Gui.Click (myMaterials.BtnAdd);
+			Assert.Equal (new[] { "Word Document", "Lesson Plan 101", "Lesson Plan Standards", "Text", "All files" }, myFilters);
 			LessonData.MaterialsRow myMaterial = myLesson.GetMaterialsRows ().Single ();
 			Assert.Equal (new[] { "Pie sheet", "Quiz", myDocument, "Book", "Shelf 2", "Ten questions", "1. Cut a pie" }, myMaterial.ItemArray.Take (7).ToArray ());
 			TreeIter myLeaf;

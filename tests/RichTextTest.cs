@@ -117,6 +117,7 @@ namespace LessonPlanGtk.Tests
 				+ "<Unit_x0020_Name>Numbers</Unit_x0020_Name><Unit_x0020_Number>3</Unit_x0020_Number><Time>45 min</Time>"
 				+ "<Introduction>{\\rtf1\\ansi Hello}</Introduction><Lesson>{\\rtf1\\ansi Cut a pie}</Lesson>"
 				+ "<Wrap_x0020_Up>{\\rtf1\\ansi Review}</Wrap_x0020_Up><Assessment_x0020_Plan>{\\rtf1\\ansi Quiz}</Assessment_x0020_Plan></Lessons>"
+				+ "<ClassPlans><ClassNames>Math</ClassNames><Plans><PlanDate>2026-03-02T00:00:00</PlanDate></Plans></ClassPlans>"
 				+ Options + "<About><ProductVersion>" + Version + "</ProductVersion></About></LessonData>");
 			MainForm myForm = Gui.Start ();
 

@@ -84,6 +84,7 @@ namespace LessonPlanGtk.Tests
 			mySaved.ReadXml (Path.Combine (myFolder, "userstandards.xml"));
 			Assert.Equal (new[] { "Ohio", "Texas" }, mySaved.Regions.Rows.Cast<LessonStandards.RegionsRow> ().Select (myRow => myRow.RegionName).ToArray ());
 			Assert.Equal (2, mySaved.Standards.Count);
+			Assert.Equal (Path.Combine (myFolder, "userstandards.xml"), new FindOS ().FullFilename ("userstandards.xml"));
 			myMain.Destroy ();
 		}
 
