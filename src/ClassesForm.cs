@@ -281,7 +281,9 @@ namespace LessonPlanGtk
 		/// </summary>
 		private void CellEdited(object sender, EditedArgs e)
 		{
-			TreeIter iter =  GetFirstSelectedIter();
+			// The edited row is the one at e.Path, whatever else is selected.
+			TreeIter iter;
+			((ListStore) tv.Model).GetIterFromString(out iter, e.Path);
 			if (!iter.Equals(new TreeIter())) 
 			{
 				ListStore store = (ListStore) tv.Model;

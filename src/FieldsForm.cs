@@ -321,6 +321,12 @@ namespace LessonPlanGtk
 					BtnDelete.Sensitive=true;
 				}
 			}
+			else
+			{
+				// Nothing is selected, so there is no field to edit or delete.
+				BtnEdit.State=StateType.Insensitive;
+				BtnDelete.State=StateType.Insensitive;
+			}
 		}
 		private Gtk.TreeIter GetFirstSelectedIter()
 		{
@@ -479,9 +485,9 @@ namespace LessonPlanGtk
 		void CellEdited(object sender, EditedArgs e)
 		{
 			ListStore lstore = (ListStore)tv.Model;
-			// The edited row is taken from the selection, not from e.Path, so it assumes the
-			// edited row is the selected one.
-			Gtk.TreeIter MyFieldIter = GetFirstSelectedIter();
+			// The edited row is the one at e.Path, whatever else is selected.
+			Gtk.TreeIter MyFieldIter;
+			lstore.GetIterFromString(out MyFieldIter, e.Path);
 			
 			if(!MyFieldIter.Equals(default(TreeIter)))
 			{

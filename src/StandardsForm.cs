@@ -536,6 +536,9 @@ namespace LessonPlanGtk
 					if (CheckBoxesVisible == true)
 					{
 						myStore.SetValue (myIter3, nCel, true);
+						// A standard ticked before the tree was rebuilt shows ticked, in step with
+						// SelectedRows.
+						myStore.SetValue (myIter3, nCel+1, SelectedRows.Contains(Row));
 					}
 					
 					myStore.SetValue (myIter3, myRowStore, Row); // column for DataRow

@@ -115,8 +115,10 @@ namespace LessonPlanGtk.Tests
 				myDialog.tv.Selection.SelectPath (new TreePath ("0"));
 				Gui.Answer<Dialog> (ResponseType.Yes);
 				Gui.Click (myDialog.BtnDelete);
+				myDefaultDeletable = myDialog.BtnEdit.Sensitive || myDialog.BtnDelete.Sensitive;
 			});
 			myAddField.Click ();
+			Assert.False (myDefaultDeletable, "nothing is selected after the delete");
 			Assert.DoesNotContain ("Practice", myForm.Lessons1.Fields.Rows.Cast<LessonData.FieldsRow> ().Select (myField => myField.FieldName));
 			myForm.Destroy ();
 		}

@@ -99,13 +99,19 @@ namespace LessonPlanGtk.Tests
 			myLibrary.Destroy ();
 			MainForm myForm = Gui.Start ();
 
+			bool myStillTicked = false;
 			Gui.Answer<StandardsForm> (ResponseType.Close, myDialog =>
 			{
 				myDialog.Tree.ExpandAll ();
 				CellRendererToggle myTick = (CellRendererToggle) myDialog.Tree.Columns [4].CellRenderers [0];
 				GLib.Signal.Emit (myTick, "toggled", "0:0:0:0:1");
+				myDialog.Regions.Active = 1;
+				TreeIter myLeaf;
+				myDialog.Tree.Model.GetIterFromString (out myLeaf, "0:0:0:1");
+				myStillTicked = (bool) myDialog.Tree.Model.GetValue (myLeaf, myDialog.Tree.Columns.Length * 2 + 1);
 			});
 			Gui.Click (myForm.StandardsTreeView.BtnAdd);
+			Assert.True (myStillTicked, "a ticked standard stays ticked when the region changes");
 
 			Assert.Equal (new[] { "Ohio Math 3 Numbers OH.2 About OH.2" }, myForm.CurrentRow.GetStandardsRows ()
 				.Select (myRow => string.Join (" ", myRow.Region, myRow.Subject, myRow.Level, myRow.Category, myRow.Standard, myRow.Description)).ToArray ());
