@@ -96,8 +96,8 @@ namespace LessonPlanGtk
 			// "large" is used as a Pango size keyword inside the span markup built by
 			// SetLabelSize.
 			SetLabelSize(l, "large");
-			VBox.SetChildPacking(l, false, false, 2, PackType.Start);
 			VBox.Add(l);
+			VBox.SetChildPacking(l, false, false, 2, PackType.Start);
 		}
 
 		/// <summary>
@@ -125,6 +125,7 @@ namespace LessonPlanGtk
 					// The replacement entry takes the combo's Name, so code that matches controls
 					// by column name still finds this field.
 					Entries[entriesi + i].Name = ComboBoxEntryExs[i].Name;
+					Entries[entriesi + i].Text = ComboBoxEntryExs[i].myEntry.Text;
 					HBox hbox = (HBox)ComboBoxEntryExs[i].Parent;
 					// The entry is packed into the combo's own row before the combo is destroyed,
 					// so it keeps the same position and label.

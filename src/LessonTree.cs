@@ -214,9 +214,13 @@ namespace LessonPlanGtk
 				{
 					// When no child is selected, the parent node is deleted instead, together with
 					// every child node under it in the store.
+					// A group node holds no row, so like TreeViewEx's groups it is not deleted.
 					DataRow myRow = (DataRow)Store.GetValue(ParentIter,0);
-					Store.Remove(ref ParentIter);
-					myRow.Delete();
+					if (myRow != null)
+					{
+						Store.Remove(ref ParentIter);
+						myRow.Delete();
+					}
 				}
 			}
 		}
@@ -349,8 +353,9 @@ namespace LessonPlanGtk
 			if (!FoundParent)
 			{
 				ParentItemIter = Store.AppendNode();
-				// A group node gets its label in column 1 only and leaves column 0 empty.
-				Store.SetValue(ParentItemIter,1,Row[ParentColumn]);
+				// A group node gets its label, as text, in the column it is searched by and leaves
+				// column 0 empty.
+				Store.SetValue(ParentItemIter,FindColumn,Row[ParentColumn].ToString());
 			}
 			
 			TreeIter SubIter = Store.AppendNode(ParentItemIter);
@@ -442,13 +447,18 @@ namespace LessonPlanGtk
 			TreeIter ListIter;
 			List.Selection.GetSelected(out TheModel,out ListIter);
 			
-			// The same rule as RowClicked, except that SelectedIter is set only for child nodes,
-			// so the fill methods ignore selected group nodes.
+			// The same rule as RowClicked, except that SelectedIter is set only for nodes that
+			// hold a row, so the fill methods ignore selected group nodes.
 			if (!TheModel.IterParent(out ParentIter,ListIter))
 			{
 				ChildIter.Free();
 				SelectedIter.Free();
 				ParentIter = ListIter;
+				// In a flat list each top-level node is a row.
+				if (myParentRow != null && myParentColumn == "")
+				{
+					SelectedIter = ListIter;
+				}
 			}
 			else
 			{

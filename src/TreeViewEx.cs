@@ -540,8 +540,9 @@ namespace LessonPlanGtk
 				}			
 			}
 			
-			//Changed the number
-			TreeIter myIter = GetFirstSelectedIter();
+			// The edited row is the one at e.Path, whatever else is selected.
+			TreeIter myIter;
+			((TreeStore)List.Model).GetIterFromString(out myIter, e.Path);
 			if (!myIter.Equals(new TreeIter())){
 				
 				TreeStore myStore = (TreeStore)List.Model;
@@ -638,10 +639,11 @@ namespace LessonPlanGtk
 			int mySortColumnId = 0;
 			
 			// Without SubCategory the group label goes in view column 0, and with it the label
-			// goes in the column titled ParentColumn.
+			// goes in the column titled ParentColumn, whose sort id is its text column i*2 + 1.
 			if (SubCategory){
-				mySortColumnId = FindCol(ParentColumn).SortColumnId;
+				mySortColumnId = (FindCol(ParentColumn).SortColumnId - 1) / 2;
 			}
+			string myGroupName = Row[ParentColumn].ToString() == "" ? "Miscellaneous" : Row[ParentColumn].ToString();
 			TreeIter parentIter = new TreeIter();
 			bool parentFound = false;
 			
@@ -649,10 +651,9 @@ namespace LessonPlanGtk
 				TreeIter piter = new TreeIter();
 				myStore.IterNthChild(out piter, i);
 
-				// Groups are matched on the text shown, so a group created as "Miscellaneous" for
-				// an empty value never matches the next empty row. Each empty-valued row therefore
-				// gets its own new group.
-				if (Row[ParentColumn].ToString() == myStore.GetValue (piter, mySortColumnId * 2 + 1).ToString()){
+				// Groups are matched on the text shown, so an empty value joins the "Miscellaneous"
+				// group.
+				if (myGroupName == myStore.GetValue (piter, mySortColumnId * 2 + 1).ToString()){
 					parentIter = piter;
 					parentFound = true;
 					break;

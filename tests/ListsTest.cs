@@ -44,6 +44,17 @@ namespace LessonPlanGtk.Tests
 			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => myDialog.ComboBoxEntryExs [0].myEntry.Text = "Other");
 			Gui.Click (myGoals.BtnEdit);
 			Assert.Equal (1, myGoals.List.Model.IterNChildren ());
+			for (int i = 0; i < 2; i++)
+			{
+				Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => { myDialog.ComboBoxEntryExs [0].myEntry.Text = ""; myDialog.TextViews [0].Buffer.Text = "Ruler"; });
+				Gui.Click (myGoals.BtnAdd);
+			}
+			Assert.Equal (2, myGoals.List.Model.IterNChildren ());
+			myGoals.List.ExpandAll ();
+			myGoals.List.Selection.UnselectAll ();
+			myGoals.List.Selection.SelectPath (new TreePath ("1:0"));
+			GLib.Signal.Emit (myGoals.List.Columns [0].CellRenderers [0], "edited", "0:0", "Eighths");
+			Assert.Equal (new[] { "Eighths", "Ruler", "Ruler" }, myLesson.GetGoalsRows ().Select (myGoal => myGoal.Description).ToArray ());
 
 			Gui.Answer<DialogEx> (ResponseType.Ok, myDialog => { myDialog.TextViews [0].Buffer.Text = "Why?"; myDialog.TextViews [1].Buffer.Text = "Because."; });
 			Gui.Click (myForm.QuestionsTreeView.BtnAdd);
