@@ -138,13 +138,13 @@ namespace LessonPlanGtk
 			// An empty title drops the title line and starts the date range 20 higher.
 			if (myTitle != "")
 			{
-				myGraphics.DrawString(myTitle,  myFont, Brushes.Black, PageWidth/2, YPoint, format);
+				myGraphics.DrawString(myTitle,  myFont, Brushes.Black, Left + PageWidth/2, YPoint, format);
 				YPoint += 20;
 			}
 
 			// The range shown runs from Monday to Monday plus 6, for example 3/4 to 3/10.
 			myGraphics.DrawString(myMonday.ToShortDateString() + " - " +
-				(DateTime.FromOADate(myMonday.ToOADate() + 6)).ToShortDateString(), myFont, Brushes.Black, PageWidth/2, YPoint, format);
+				(DateTime.FromOADate(myMonday.ToOADate() + 6)).ToShortDateString(), myFont, Brushes.Black, Left + PageWidth/2, YPoint, format);
 
 			YPoint += 20;
 
@@ -218,9 +218,8 @@ namespace LessonPlanGtk
 				{							//even if day not defined yet for each plan
 					CurrentDay = DateTime.FromOADate(myMonday.ToOADate() + j);
 
-					// A cell is drawn only for a plan dated this exact day. A day with no plan
-					// leaves a gap and shifts no later cell, while two plans on the same day stack
-					// two cells.
+					// A cell is drawn for the first plan dated this exact day, in that day's row; a
+					// day with no plan leaves its row blank.
 					for (int PlanLCV = 0; PlanLCV < myPlans.Length; PlanLCV++)
 					{
 						LessonData.PlansRow CurrentRow = myPlans[PlanLCV];
@@ -238,18 +237,20 @@ namespace LessonPlanGtk
 							}
 
 							printDayPlan(mystr, myGraphics, LeftSide, YPoint, ClassWidth, Height);
-
-							YPoint += Height;
+							break;
 						}
 					}
+
+					YPoint += Height;
 				}
 
 				LeftSide += ClassWidth;
 
-				// Stops when the next column's right edge would pass PageWidth. For example, with
-				// Left 80 and a date width of 40, the first class starts at 120 and, once drawn,
-				// LeftSide is 245; a second class then needs 370 or less.
-				if (LeftSide + ClassWidth > PageWidth)
+				// Stops when the next column's right edge would pass the right margin, Left +
+				// PageWidth. For example, with Left 80 and a date width of 40, the first class
+				// starts at 120 and, once drawn, LeftSide is 245; a second class then needs a right
+				// margin of 370 or more.
+				if (LeftSide + ClassWidth > Left + PageWidth)
 				{
 					StartClassRow = i + 1; //leftoff point
 					return;

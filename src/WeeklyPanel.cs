@@ -152,6 +152,9 @@ namespace LessonPlanGtk
             WeeklyScrWin.Destroy();
             MainBox.Destroy();
             HPage.Destroy();
+            // The date handler goes with the old page; it is put back below only when there are
+            // day labels and plan boxes for it to change.
+            myDateChoice.CurrentDateChanged -= new EventHandler(ChangeDateTime);
 
             //add new page
             if (myClasses.Rows.Count > 0)
@@ -200,8 +203,6 @@ namespace LessonPlanGtk
                 lbClassWin.WidthRequest = 100;
                 HPage.Add(table);
 
-                // The handler is attached again on every rebuild, so after several rebuilds a
-                // single date change runs ChangeDateTime several times.
                 myDateChoice.CurrentDateChanged += new EventHandler(ChangeDateTime);
 
                 // MakeDays has to come after MakeWeekly, because ChangeDays expects exactly 7

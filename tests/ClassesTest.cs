@@ -45,6 +45,16 @@ namespace LessonPlanGtk.Tests
 			Assert.Equal ("Algebra", Gui.Find<Label> (myForm.myWeekly.lbClassBox).Single ().Text);
 			Assert.Equal (7, myForm.Lessons1.Plans.Count);
 			Assert.False (mySensitive, "nothing is selected after the delete");
+
+			Gui.Answer<ClassesForm> (ResponseType.Ok, myDialog =>
+			{
+				myDialog.tv.Selection.SelectPath (new TreePath ("0"));
+				Gui.Answer<Dialog> (ResponseType.Yes);
+				Gui.Click (myDialog.BtnDelete);
+			});
+			myForm.ToolsItem.ItemEditClasses.Activate ();
+			Gui.Click (Gui.Find<ToolButton> (myForm.myWeekly.myToolbar) [1]);
+			Assert.Contains ("To begin you must add classes.", Gui.Find<Label> (myForm.myWeekly.HPage).Select (myLabel => myLabel.Text));
 			myForm.Destroy ();
 		}
 	}
