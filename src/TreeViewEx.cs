@@ -643,6 +643,8 @@ namespace LessonPlanGtk
 			if (SubCategory){
 				mySortColumnId = (FindCol(ParentColumn).SortColumnId - 1) / 2;
 			}
+			// The group's label: its value, or "Miscellaneous" for an empty one. Groups are found
+			// and made under this one name.
 			string myGroupName = Row[ParentColumn].ToString() == "" ? "Miscellaneous" : Row[ParentColumn].ToString();
 			TreeIter parentIter = new TreeIter();
 			bool parentFound = false;
@@ -664,11 +666,7 @@ namespace LessonPlanGtk
 				//create the parent
 				parentIter = myStore.AppendNode();
 				myStore.SetValue (parentIter, mySortColumnId * 2,true);
-				if (Row.IsNull(ParentColumn) || Row[ParentColumn].ToString()==""){
-					myStore.SetValue (parentIter, mySortColumnId * 2 + 1, "Miscellaneous");
-				}else{
-					myStore.SetValue (parentIter, mySortColumnId * 2 + 1, Row[ParentColumn]);
-				}
+				myStore.SetValue (parentIter, mySortColumnId * 2 + 1, myGroupName);
 			}
 			
 			//Adds the remainder files
