@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Gtk;
 
 
-using TextTools;
 
 
 

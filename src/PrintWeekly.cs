@@ -4,7 +4,6 @@ using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 
-using TextTools;
 
 
 namespace LessonPlanGtk

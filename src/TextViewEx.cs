@@ -2,7 +2,6 @@ using System;
 using Gtk;
 using Gdk;
 using System.Data;
-using undo.Gtk;
 using undolib;
 
 namespace LessonPlanGtk

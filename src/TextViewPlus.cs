@@ -1,7 +1,6 @@
 using Gtk;
 using Gdk;
 using Pango;
-using undo.Gtk;
 using undolib;
 
 

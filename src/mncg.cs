@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 
 
 
-using TextTools;
 
 
 using Gtk;

@@ -1,6 +1,6 @@
 // Stand-in for undolib, the outside undo library that no package registry serves. Entity keeps
 // the history of a property's earlier values that Undos, UndoEntry and UndoTextView undo and
-// redo; undo.Gtk is the library's namespace that TextViewEx and TextViewPlus import.
+// redo.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -83,8 +83,4 @@ namespace undolib
 			}
 		}
 	}
-}
-
-namespace undo.Gtk
-{
 }
