@@ -56,7 +56,7 @@ namespace LessonPlanGtk
 			scrolledwindow.Add(tv);
 			InnerBox.Add(toolbar);
 			InnerBox.Add(scrolledwindow);
-			InnerBox.SetChildPacking(toolbar,false,false, System.Convert.ToUInt32(0),Gtk.PackType.Start);
+			InnerBox.SetChildPacking(toolbar,false,false, 0,Gtk.PackType.Start);
 			bHBox.Add(InnerBox);
 			
 			this.VBox.Add(bHBox);
@@ -204,7 +204,7 @@ namespace LessonPlanGtk
 		private void DeleteResponse(object sender, Gtk.ResponseArgs e)
 		{
 			Dialog xsender = (Dialog)sender;
-			if ((int)(e.ResponseId) == (int)Gtk.ResponseType.Yes)
+			if (e.ResponseId == Gtk.ResponseType.Yes)
 
 			{
 				try

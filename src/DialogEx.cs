@@ -239,7 +239,7 @@ namespace LessonPlanGtk
 
 			// Set TextEditToolBar
 			VBox.Add(TextEditToolbar);
-			VBox.SetChildPacking(TextEditToolbar, false, false, Convert.ToUInt32(0), PackType.Start);
+			VBox.SetChildPacking(TextEditToolbar, false, false, 0, PackType.Start);
 			
 			// Create a notebook
 			Notebook notebook = new Notebook();

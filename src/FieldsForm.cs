@@ -78,7 +78,7 @@ namespace LessonPlanGtk
 			
 			box1.Add(mytoolbar);
 			box1.Add(swin);
-			box1.SetChildPacking(mytoolbar,false,false,Convert.ToUInt32(0),PackType.Start);
+			box1.SetChildPacking(mytoolbar,false,false,0,PackType.Start);
 			
 			box.Add(box1);
 			

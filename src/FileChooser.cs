@@ -91,7 +91,7 @@ namespace LessonPlanGtk
 			fc.Hide();
 		  	 
 			// If OK and the file exists, take the specified file name
-			if ((int)args.ResponseId == (int)ResponseType.Ok && File.Exists(fc.Filename))
+			if (args.ResponseId == ResponseType.Ok && File.Exists(fc.Filename))
 			{
 				// Set the file name
 				FileName.Text = fc.Filename;

@@ -2071,7 +2071,7 @@ namespace LessonPlanGtk
 				
 				HoldChild = findFocusChild ((Gtk.Container) e.Widget);
 				Console.WriteLine (HoldChild.GetType().FullName + ": " + HoldChild.Name);
-				ActiveControl = (object) HoldChild;
+				ActiveControl = HoldChild;
 				
 					//If Control Exists in Hashlist
 					if (EntryUndos.Contains (HoldChild))

@@ -242,8 +242,8 @@ namespace LessonPlanGtk
 			Tree.Model = myModel;
 
 			Tree.Selection.Mode = SelectionMode.Multiple;
-			((Gtk.Widget)BtnEdit).State = StateType.Insensitive;
-			((Gtk.Widget)BtnDelete).State = StateType.Insensitive;
+			BtnEdit.State = StateType.Insensitive;
+			BtnDelete.State = StateType.Insensitive;
 
 			// Columns are removed so the view always has exactly myColumns.Length + 2 columns.
 			// Other handlers compute model indexes from Tree.Columns.Length and rely on that
@@ -616,20 +616,20 @@ namespace LessonPlanGtk
 
 				if (myRow == null)
 				{
-					((Gtk.Widget)BtnEdit).State = StateType.Insensitive;
-					((Gtk.Widget)BtnDelete).State = StateType.Insensitive;
+					BtnEdit.State = StateType.Insensitive;
+					BtnDelete.State = StateType.Insensitive;
 				}
 				else
 				{
-					((Gtk.Widget)BtnEdit).Sensitive = true;
-					((Gtk.Widget)BtnDelete).Sensitive = true;
+					BtnEdit.Sensitive = true;
+					BtnDelete.Sensitive = true;
 				}
 			}
 			else
 			{
 				// Nothing is selected, so there is no standard to edit or delete.
-				((Gtk.Widget)BtnEdit).State = StateType.Insensitive;
-				((Gtk.Widget)BtnDelete).State = StateType.Insensitive;
+				BtnEdit.State = StateType.Insensitive;
+				BtnDelete.State = StateType.Insensitive;
 			}
 		}
 		
@@ -1020,7 +1020,7 @@ namespace LessonPlanGtk
 				if (myRow != null)
 				{
 					myItem = new ImageMenuItem("Edit");
-					myItem.Image = (Gtk.Widget)new Image(Stock.Convert, IconSize.SmallToolbar);
+					myItem.Image = new Image(Stock.Convert, IconSize.SmallToolbar);
 					myItem.Activated += new EventHandler(AddClicked);
 					popupMenu.Append (myItem);
 					myItem = new ImageMenuItem(Gtk.Stock.Delete, myGroup);
@@ -1032,18 +1032,18 @@ namespace LessonPlanGtk
 			popupMenu.Append (new SeparatorMenuItem ());
 
 			myItem = new ImageMenuItem("Import");
-			myItem.Image = (Gtk.Widget)new Image(Stock.Open, IconSize.SmallToolbar);
+			myItem.Image = new Image(Stock.Open, IconSize.SmallToolbar);
 			myItem.Activated += new EventHandler(ImportClicked);
 			popupMenu.Append (myItem);
 
 			myItem = new ImageMenuItem("Export");
-			myItem.Image = (Gtk.Widget)new Image(Stock.SaveAs, IconSize.SmallToolbar);
+			myItem.Image = new Image(Stock.SaveAs, IconSize.SmallToolbar);
 			myItem.Activated += new EventHandler(ExportClicked);
 			popupMenu.Append (myItem);
 
 			popupMenu.ShowAll();
 			// A null event (keyboard-invoked menu) pops up with button 0 and time 0.
-			popupMenu.Popup(null, null, null, IntPtr.Zero, (((object)ev == null) ? 0 : ev.Button), (((object)ev == null) ? 0 : ev.Time));
+			popupMenu.Popup(null, null, null, IntPtr.Zero, ((ev == null) ? 0 : ev.Button), ((ev == null) ? 0 : ev.Time));
 			popupMenu = null;           
 		}
 		

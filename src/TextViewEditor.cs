@@ -125,7 +125,7 @@ namespace LessonPlanGtk
 
 		private void OpenFont (object sender, ResponseArgs args) {
 			Gtk.FontSelectionDialog FontDialog = (Gtk.FontSelectionDialog) sender;
-			if (((int)args.ResponseId) == ((int)Gtk.ResponseType.Ok)) {
+			if (args.ResponseId == Gtk.ResponseType.Ok) {
 				try {
 					// Each choice creates a new tag without a name, so fonts do not collide in the
 					// buffer's table, and only OK applies it.
@@ -187,7 +187,7 @@ namespace LessonPlanGtk
 		private void ItemInsertPic_Clicked (object sender, EventArgs e) {
 			// Cancel and OK are added below with their response codes, and OpenPicture reacts only
 			// to OK.
-			Gtk.FileChooserDialog ChooseFile = new FileChooserDialog ("Choose Picture File", null, FileChooserAction.Open, new object[] { ButtonsType.Ok });
+			Gtk.FileChooserDialog ChooseFile = new FileChooserDialog ("Choose Picture File", null, FileChooserAction.Open, ButtonsType.Ok);
 			ChooseFile.AddButton ("Cancel", Gtk.ResponseType.Cancel);
 			ChooseFile.AddButton ("OK", Gtk.ResponseType.Ok);
 			ChooseFile.Response += new Gtk.ResponseHandler (OpenPicture);
@@ -197,7 +197,7 @@ namespace LessonPlanGtk
 		private void OpenPicture (object sender, Gtk.ResponseArgs args) {
 			Gtk.FileChooserDialog ChooseFile = (Gtk.FileChooserDialog) sender;
 			// Only an OK response with an existing file inserts anything.
-			if ((((int)args.ResponseId) == ((int) Gtk.ResponseType.Ok)) && (System.IO.File.Exists (ChooseFile.Filename))) {
+			if ((args.ResponseId == Gtk.ResponseType.Ok) && (System.IO.File.Exists (ChooseFile.Filename))) {
 				try {
 					Gdk.Pixbuf NewPic = new Gdk.Pixbuf (ChooseFile.Filename);
 					Gtk.TextIter start, end;
@@ -216,7 +216,7 @@ namespace LessonPlanGtk
 
 		private void DestroyToolbar() {
 			for (int i = 0; i < this.Children.Length; i++) {
-				((Gtk.Widget) this.Children [i]).Destroy ();
+				this.Children [i].Destroy ();
 			}
 			this.Destroy ();
 		}

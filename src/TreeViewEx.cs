@@ -193,7 +193,7 @@ namespace LessonPlanGtk
 			TreeIter myIter;
 			
 			
-			if ((int)args.ResponseId == (int)Gtk.ResponseType.Close){
+			if (args.ResponseId == Gtk.ResponseType.Close){
 				for (int i = 0; i < myForm.SelectedRows.Count; i++){
 					myRow = myTable.NewRow();
 					myStandardsRow = (LessonStandards.StandardsRow)myForm.SelectedRows[i];
@@ -301,7 +301,7 @@ namespace LessonPlanGtk
 			myDialog.HideAll();
 			
 
-			if ((int)args.ResponseId == (int)Gtk.ResponseType.Ok){
+			if (args.ResponseId == Gtk.ResponseType.Ok){
 				
 				// Any title containing "Add" counts as an add, so an edit title that contains that
 				// word would be treated as an add.
@@ -407,7 +407,7 @@ namespace LessonPlanGtk
 			DialogEx myDialog = (DialogEx)sender;
 			myDialog.HideAll();
 			
-			if ((int)args.ResponseId == (int)Gtk.ResponseType.Ok){
+			if (args.ResponseId == Gtk.ResponseType.Ok){
 				
 				//Get the first selected row
 				TreeIter myIter = GetFirstSelectedIter();

@@ -171,13 +171,13 @@ namespace LessonPlanGtk
                 MainBox = new Gtk.Viewport();
                 // The 3 by 3 table puts the plans in the center, the day labels on the left, the
                 // class titles on top, and the scrollbars on the right and bottom.
-                table.Attach(MainBox, (uint)1, (uint)2, (uint)1, (uint)2, AttachOptions.Expand | AttachOptions.Fill, AttachOptions.Expand | AttachOptions.Fill, (uint)0, (uint)0);
-                table.Attach(lbDaysWin, (uint)0, (uint)1, (uint)1, (uint)2, AttachOptions.Fill, AttachOptions.Fill, (uint)0, (uint)0);
-                table.Attach(lbClassWin, (uint)1, (uint)2, (uint)0, (uint)1, AttachOptions.Fill, AttachOptions.Fill, (uint)0, (uint)0);
+                table.Attach(MainBox, 1, 2, 1, 2, AttachOptions.Expand | AttachOptions.Fill, AttachOptions.Expand | AttachOptions.Fill, 0, 0);
+                table.Attach(lbDaysWin, 0, 1, 1, 2, AttachOptions.Fill, AttachOptions.Fill, 0, 0);
+                table.Attach(lbClassWin, 1, 2, 0, 1, AttachOptions.Fill, AttachOptions.Fill, 0, 0);
                 VScrollbar VertSlider = new VScrollbar(null);
-                table.Attach(VertSlider, (uint)2, (uint)3, (uint)1, (uint)2, AttachOptions.Fill, AttachOptions.Fill, (uint)0, (uint)0);
+                table.Attach(VertSlider, 2, 3, 1, 2, AttachOptions.Fill, AttachOptions.Fill, 0, 0);
                 HScrollbar HorzSlider = new HScrollbar(null);
-                table.Attach(HorzSlider, (uint)1, (uint)2, (uint)2, (uint)3, AttachOptions.Fill, AttachOptions.Fill, (uint)0, (uint)0);
+                table.Attach(HorzSlider, 1, 2, 2, 3, AttachOptions.Fill, AttachOptions.Fill, 0, 0);
 
                 VertSlider.Adjustment = MainBox.Vadjustment;
                 HorzSlider.Adjustment = MainBox.Hadjustment;
