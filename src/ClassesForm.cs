@@ -127,7 +127,7 @@ namespace LessonPlanGtk
                                             tvcol.Title = Name;
                                             CellRendererPixbuf cr_image = new CellRendererPixbuf();
                                             cr_image.Visible = true;
-                                            cr_image.StockSize = 1;
+                                            cr_image.StockSize = (uint)Gtk.IconSize.Menu;
                                             tvcol.PackStart (cr_image, false);
                                             tvcol.AddAttribute (cr_image, "pixbuf", Icon);
         

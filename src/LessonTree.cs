@@ -393,7 +393,7 @@ namespace LessonPlanGtk
 			if (!FoundParent)
 			{
 				ParentItemIter = Store.AppendNode();
-				Store.SetValue(ParentItemIter,1,Row[ParentColumn].ToString());
+				Store.SetValue(ParentItemIter,FindColumn,Row[ParentColumn].ToString());
 			}
 			
 			TreeIter SubIter = Store.AppendNode(ParentItemIter);

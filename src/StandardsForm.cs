@@ -813,8 +813,7 @@ namespace LessonPlanGtk
 			DialogEx AddStandard = (DialogEx)sender;
 			AddStandard.HideAll();
 
-			// -5 is the numeric value of Gtk.ResponseType.Ok.
-			if((int)args.ResponseId == -5)  // OK was pressed, -6 = CANCEL -5 = OK
+			if(args.ResponseId == Gtk.ResponseType.Ok)  // OK was pressed
 			{
                 LessonStandards.StandardsRow myStandards;
 				
@@ -901,7 +900,7 @@ namespace LessonPlanGtk
 			DialogEx DeleteStandard = (DialogEx)sender;
 			DeleteStandard.HideAll();
 			
-			if((int)args.ResponseId == -5)  // OK was pressed, -6 = CANCEL, -5 = OK
+			if(args.ResponseId == Gtk.ResponseType.Ok)  // OK was pressed
 			{
                 LessonStandards.StandardsRow myStandards;
 				TreeIter Top;
