@@ -373,7 +373,7 @@ namespace LessonPlanGtk
         	// A null event comes from the keyboard PopupMenu signal, so button and time fall back
         	// to 0.
         	m.Popup (null, null, null, IntPtr.Zero, ev != null ? ev.Button : 0, ev != null ? ev.Time : 0);
-			m = null;;
+			m = null;
     	}
     	private void OnTreeViewButtonPressEvent(object o, Gtk.ButtonReleaseEventArgs args) {
 

@@ -366,7 +366,6 @@ namespace LessonPlanGtk
 			//
 			// Setup Base DataSet
 			//
-			Lessons1.DataSetName = Lessons1.DataSetName;
 			// The view sorts by "Lesson ID", so CurrentRowIndex counts positions in ID order, not
 			// in table row order.
 			LessonsDataview.Table = Lessons1.Lessons;

@@ -169,8 +169,7 @@ namespace LessonPlanGtk
 			int myX, myY, myTopX, myTopY;
 			Window.GetOrigin(out myX, out myY);
 			Widgy.Toplevel.GdkWindow.GetOrigin(out myTopX, out myTopY);
-			Gdk.Image TempImage = new Gdk.Image(Gdk.ImageType.Normal, Gdk.Visual.Best, HUpper, VUpper);
-			TempImage = Widgy.Toplevel.GdkWindow.GetImage(myX - myTopX, myY - myTopY, HUpper, VUpper);
+			Gdk.Image TempImage = Widgy.Toplevel.GdkWindow.GetImage(myX - myTopX, myY - myTopY, HUpper, VUpper);
 
 			DoEvents();
 

@@ -1075,13 +1075,10 @@ namespace LessonPlanGtk
 		#region ImportClicked
 		private void ImportClicked(object sender, EventArgs args)
 		{
-			String Title = "Choose Lesson Plan File";
-			StandardsForm MyForm = this;
-			FileChooserAction OpenAction = FileChooserAction.Open;
 			FileChooserDialog chooser = new FileChooserDialog (
-				Title,
-				MyForm,
-				OpenAction,
+				"Choose Lesson Plan File",
+				this,
+				FileChooserAction.Open,
 				ButtonsType.Ok);
 
 			FileFilter LessonplansList = new FileFilter();
@@ -1110,14 +1107,10 @@ namespace LessonPlanGtk
 		
 		private void ExportClicked(object sender, EventArgs args)
 		{
-			System.String Title = "Choose Lesson Plan File";
-			StandardsForm MyForm = this;
-			FileChooserAction SaveAction = FileChooserAction.Save;
-
 			FileChooserDialog chooser = new FileChooserDialog (
-				Title,
-				MyForm,
-				SaveAction,
+				"Choose Lesson Plan File",
+				this,
+				FileChooserAction.Save,
 				ButtonsType.Ok);
 			
 			FileFilter LessonplansList = new FileFilter();
