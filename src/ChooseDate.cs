@@ -17,18 +17,18 @@ namespace LessonPlanGtk
 				
 	     //This is an event handler which will look for DateChanged events
 				//http://www.codeproject.com/csharp/DelegatesAndEventsInCsharp.asp
-				event EventHandler b;
+				event EventHandler CurrentDateChangedHandlers;
 		public event EventHandler CurrentDateChanged
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			add
 			{
-				b += value;
+				CurrentDateChangedHandlers += value;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			remove
 			{
-				b -= value;
+				CurrentDateChangedHandlers -= value;
 			}
 		}
 				
@@ -38,7 +38,7 @@ namespace LessonPlanGtk
 				StringType = DisplayStringType;
 				// Subscribing a handler keeps the event non-null, so changeDate can raise it
 				// without a null check.
-				this.b+= new EventHandler(this.DateChanged);
+				this.CurrentDateChangedHandlers+= new EventHandler(this.DateChanged);
 				DisplayDate();
 				HBox mybox = new HBox();
 				Gtk.Image dropdown = new Gtk.Image(Gtk.Stock.GotoBottom, Gtk.IconSize.SmallToolbar);
@@ -117,12 +117,12 @@ namespace LessonPlanGtk
 			{
 				WeeklyCalendar.Date = NewDate;
 				DisplayDate();
-				this.b(this,new EventArgs());
+				this.CurrentDateChangedHandlers(this,new EventArgs());
 			}
 			public void changeDate()
 			{
 				DisplayDate();
-				this.b(this,new EventArgs());
+				this.CurrentDateChangedHandlers(this,new EventArgs());
 			}
 			
 			public void SetValue(DataRow row)

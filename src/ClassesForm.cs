@@ -182,28 +182,28 @@ namespace LessonPlanGtk
 			TreeIter iter = GetFirstSelectedIter();
 			LessonData.ClassPlansRow myRow = (LessonData.ClassPlansRow)store.GetValue(iter,myRowStore);
 
-			Dialog Dele1 = new Dialog();
-			Dele1.Title = "Delete Class";
-			Dele1.Icon = this.Icon;
+			Dialog DeleteDialog = new Dialog();
+			DeleteDialog.Title = "Delete Class";
+			DeleteDialog.Icon = this.Icon;
 			Label xlabel1 = new Label("This will delete the class named " + myRow.ClassNames + " and all of its class plans.");
 			Label xlabel2 = new Label("Are you sure you want to delete " + myRow.ClassNames + "?");
 			xlabel1.SetPadding(5,2);
 			xlabel2.SetPadding(5,2);
 			
-			Dele1.VBox.Add (xlabel1);
-			Dele1.VBox.Add (xlabel2);
-			Dele1.TypeHint = Gdk.WindowTypeHint.Menu;
-			Dele1.SetPosition(Gtk.WindowPosition.Mouse);
-			Dele1.AddButton("No", Gtk.ResponseType.No);
-			Dele1.AddButton("Yes", Gtk.ResponseType.Yes);
-			Dele1.Response += new Gtk.ResponseHandler (DeleteResponse);
-			Dele1.ShowAll();
-			Dele1.Run ();
+			DeleteDialog.VBox.Add (xlabel1);
+			DeleteDialog.VBox.Add (xlabel2);
+			DeleteDialog.TypeHint = Gdk.WindowTypeHint.Menu;
+			DeleteDialog.SetPosition(Gtk.WindowPosition.Mouse);
+			DeleteDialog.AddButton("No", Gtk.ResponseType.No);
+			DeleteDialog.AddButton("Yes", Gtk.ResponseType.Yes);
+			DeleteDialog.Response += new Gtk.ResponseHandler (DeleteResponse);
+			DeleteDialog.ShowAll();
+			DeleteDialog.Run ();
 		}
 		
 		private void DeleteResponse(object sender, Gtk.ResponseArgs e)
 		{
-			Dialog xsender = (Dialog)sender;
+			Dialog DeleteDialog = (Dialog)sender;
 			if (e.ResponseId == Gtk.ResponseType.Yes)
 
 			{
@@ -216,8 +216,8 @@ namespace LessonPlanGtk
 					LessonData.ClassPlansRow myRow = (LessonData.ClassPlansRow)store.GetValue(iter,myRowStore);
 					// Children 0 and 1 are the two labels DeleteClicked added to the dialog, in
 					// that order; changing that layout breaks these casts.
-					Label label = (Label)xsender.VBox.Children[0];
-					Label label2 = (Label)xsender.VBox.Children[1];
+					Label label = (Label)DeleteDialog.VBox.Children[0];
+					Label label2 = (Label)DeleteDialog.VBox.Children[1];
 					label.Text = "Deleting....";
 					label2.Text = "";
 					//dialog for Deleting Plans
@@ -249,7 +249,7 @@ namespace LessonPlanGtk
 					Console.WriteLine (myE.Message);
 				}
 			}
-			xsender.Destroy();
+			DeleteDialog.Destroy();
 		
 		}
 

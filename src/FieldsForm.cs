@@ -169,19 +169,19 @@ namespace LessonPlanGtk
 				tv.RemoveColumn(tv.Columns[0]);
 			}
 			
-			Gtk.TreeViewColumn ClassCol = new Gtk.TreeViewColumn();
-			ClassCol.Title ="Add";
+			Gtk.TreeViewColumn AddCol = new Gtk.TreeViewColumn();
+			AddCol.Title ="Add";
 			
-			Gtk.CellRendererToggle ClassToggle = new CellRendererToggle();
-			ClassToggle.Visible=true;
-			ClassToggle.Activatable=true;
+			Gtk.CellRendererToggle AddToggle = new CellRendererToggle();
+			AddToggle.Visible=true;
+			AddToggle.Activatable=true;
 			
-			ClassToggle.Toggled +=new ToggledHandler(AddToggled);
+			AddToggle.Toggled +=new ToggledHandler(AddToggled);
 		
-			ClassCol.PackStart(ClassToggle,false);
-			ClassCol.AddAttribute(ClassToggle,"active",2);
-			ClassCol.AddAttribute(ClassToggle,"visible",3);
-			tv.AppendColumn(ClassCol);
+			AddCol.PackStart(AddToggle,false);
+			AddCol.AddAttribute(AddToggle,"active",2);
+			AddCol.AddAttribute(AddToggle,"visible",3);
+			tv.AppendColumn(AddCol);
 
 			// The fields column sits at index 1; LabelClicked, AddClicked and EditClicked reach it
 			// as tv.Columns[1] and its text renderer as CellRenderers[1].
@@ -282,13 +282,13 @@ namespace LessonPlanGtk
 		
 		void RowClicked(object o,RowActivatedArgs args)
 		{
-			Gtk.TreeIter MyClassRow = GetFirstSelectedIter();
+			Gtk.TreeIter MyFieldIter = GetFirstSelectedIter();
 			// GetFirstSelectedIter returns a default iter when nothing is selected; comparing with
 			// default(TreeIter) is how every handler tests for no selection.
-			if(!MyClassRow.Equals(default(TreeIter)))
+			if(!MyFieldIter.Equals(default(TreeIter)))
 			{
 				ListStore lstore = (ListStore)tv.Model;
-				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyClassRow,myRowStore);
+				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyFieldIter,myRowStore);
 				// Standard (non-custom) fields can never be edited or deleted, so both buttons go
 				// insensitive for them.
 				if(! MyRow.Custom)
@@ -305,11 +305,11 @@ namespace LessonPlanGtk
 		}
 		void SelectionChanged(object o, EventArgs args)
 		{
-			Gtk.TreeIter MyClassRow = GetFirstSelectedIter();
-			if(!MyClassRow.Equals(default(TreeIter)))
+			Gtk.TreeIter MyFieldIter = GetFirstSelectedIter();
+			if(!MyFieldIter.Equals(default(TreeIter)))
 			{
 				ListStore lstore = (ListStore)tv.Model;
-				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyClassRow,myRowStore);
+				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyFieldIter,myRowStore);
 				if(! MyRow.Custom)
 				{
 					BtnEdit.State=StateType.Insensitive;
@@ -510,12 +510,12 @@ namespace LessonPlanGtk
 			
 			Gtk.ImageMenuItem MenuItem;
 			//If there is a selected row, and its one i've made, allow deleting
-			Gtk.TreeIter MyClassRow = GetFirstSelectedIter();
+			Gtk.TreeIter MyFieldIter = GetFirstSelectedIter();
 			
-			if(!MyClassRow.Equals(default(TreeIter)))
+			if(!MyFieldIter.Equals(default(TreeIter)))
 			{
 				ListStore lstore = (ListStore)tv.Model;
-				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyClassRow,myRowStore);
+				LessonData.FieldsRow MyRow=(LessonData.FieldsRow) lstore.GetValue(MyFieldIter,myRowStore);
 				
 				if(MyRow.Custom)	//Do not ever allow a standard field to be deleted.
 				{

@@ -50,9 +50,9 @@ namespace LessonPlanGtk
 			List.Selection.Mode = SelectionMode.Single;
 			List.HeadersClickable = true;
 			ScrolledWindow TreeScroll = new ScrolledWindow();
-			Viewport TreeView = new Viewport();
-			TreeView.Add(List);
-			TreeScroll.Add(TreeView);
+			Viewport TreeViewport = new Viewport();
+			TreeViewport.Add(List);
+			TreeScroll.Add(TreeViewport);
 			Add(TreeScroll);
 			
 			List.RowActivated += new RowActivatedHandler(RowClicked);

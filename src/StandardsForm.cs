@@ -683,8 +683,8 @@ namespace LessonPlanGtk
 			{
 				TreeIter myIter;
 				this.RegionsList.IterNthChild (out myIter, i);
-				string myStrong = (string)this.RegionsList.GetValue(myIter, 0);
-				if (NewRegion == myStrong)
+				string myRegion = (string)this.RegionsList.GetValue(myIter, 0);
+				if (NewRegion == myRegion)
 				{
 					return myIter;
 				}

@@ -526,14 +526,14 @@ namespace LessonPlanGtk
 		
 		private void CellEdited(object sender, EditedArgs e){
 			//Determine which cell was edited
-			int myEI=0;
+			int myEditedColumn=0;
 			bool found = false;
 			
 			CellRendererText myCellRendererText = (CellRendererText)sender;
 			for (int i = 0; i < List.Columns.Length && !found; i++){
 				for (int j = 0; j < List.Columns[i].CellRenderers.Length; j++){
 					if (List.Columns[i].CellRenderers[j].Equals(myCellRendererText)){
-						myEI = i;
+						myEditedColumn = i;
 						found = true;
 						break;
 					}
@@ -547,10 +547,10 @@ namespace LessonPlanGtk
 				
 				TreeStore myStore = (TreeStore)List.Model;
 				
-				// myEI is the view column index, so its text sits at store column 2*myEI+1.
-				myStore.SetValue(myIter, myEI * 2 + 1, e.NewText);
+				// The view column's text sits at store column 2*myEditedColumn+1.
+				myStore.SetValue(myIter, myEditedColumn * 2 + 1, e.NewText);
 				
-				SetDataRowChildren(myIter, List.Columns[myEI].Title, e.NewText);
+				SetDataRowChildren(myIter, List.Columns[myEditedColumn].Title, e.NewText);
 			}
 				
 		}

@@ -386,19 +386,18 @@ namespace LessonPlanGtk
         public void ChangeDateTime(object sender, EventArgs e)
         {
             ChangeDays();
-            // The loop variable called day actually indexes class columns; classChild is the day
-            // offset, and it runs from 0 to 6 as in MakeWeekly.
-            for (int day = 0; day < WeeklyBox.Children.Length; day++)
+            // Each class column holds one box per day offset, 0 to 6 as in MakeWeekly.
+            for (int classColumn = 0; classColumn < WeeklyBox.Children.Length; classColumn++)
             {
-                VBox tbClassTab1 = (VBox)WeeklyBox.Children[day];
-                for (int classChild = 0; classChild < tbClassTab1.Children.Length; classChild++)
+                VBox tbClassTab1 = (VBox)WeeklyBox.Children[classColumn];
+                for (int day = 0; day < tbClassTab1.Children.Length; day++)
                 {
-                    TextViewPlus tvPoint = (TextViewPlus)tbClassTab1.Children[classChild];
+                    TextViewPlus tvPoint = (TextViewPlus)tbClassTab1.Children[day];
                     // The plans for a class are found through the "ClassPlans_Plans" relation, and
                     // a matching plan must have the same date and time exactly.
                     LessonData.PlansRow[] myPlans = (LessonData.PlansRow[])tvPoint.TextView.ParentRow.GetChildRows(myClasses.ChildRelations["ClassPlans_Plans"]);
 
-                    DateTime myDate = myDateChoice.WeeklyCalendar.Date.Add(new TimeSpan(classChild, 0, 0, 0));
+                    DateTime myDate = myDateChoice.WeeklyCalendar.Date.Add(new TimeSpan(day, 0, 0, 0));
 
                     bool found = false;
                     int counter;
