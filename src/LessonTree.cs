@@ -212,9 +212,8 @@ namespace LessonPlanGtk
 				}
 				else
 				{
-					// When no child is selected, the parent node is deleted instead, together with
-					// every child node under it in the store.
-					// A group node holds no row, so like TreeViewEx's groups it is not deleted.
+					// When no child is selected, the top-level node is deleted instead if it holds a
+					// row. A group node holds none, so like TreeViewEx's groups it is not deleted.
 					DataRow myRow = (DataRow)Store.GetValue(ParentIter,0);
 					if (myRow != null)
 					{
